@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class DifficultyAttribute : PropertyAttribute {}
+
+public class UnlockIdAttribute : PropertyAttribute {}

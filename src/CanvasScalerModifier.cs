@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(CanvasScaler))]
+public class CanvasScalerModifier : MonoBehaviour
+{
+
+}

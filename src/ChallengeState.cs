@@ -1,0 +1,12 @@
+/// <summary>
+/// Ordinal values 0 to 5 in declared order. Inserting a member shifts later values.
+/// </summary>
+public enum ChallengeState
+{
+	Initialized,
+	Charging,
+	Available,
+	Started,
+	Completed,
+	Collected
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Disconnected is zero, so it is the default value.
+/// </summary>
+public enum ConnectionState
+{
+	Disconnected,
+	Connecting,
+	Connected,
+	Disconnecting,
+	InitializingApplication
+}

@@ -1,0 +1,6 @@
+using Cribbage;
+
+/// <summary>
+/// Signature matches GameContainerMakeMove on GameContainerDelegate.
+/// </summary>
+public delegate void GameContainerMoveDelegate(Move move);

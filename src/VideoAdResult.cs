@@ -1,0 +1,10 @@
+/// <summary>
+/// Outcome of a video ad offer. NotOffered is zero, the default value.
+/// </summary>
+public enum VideoAdResult
+{
+	NotOffered,
+	Accepted,
+	Rejected,
+	Failed
+}

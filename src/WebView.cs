@@ -1,0 +1,180 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Text;
+using Newtonsoft.Json;
+
+public class WebView {
+
+	public static void Show(WebViewRequest request, System.Action completionHandler) {
+		// Held at false; desktop players and the editor still open the system browser.
+		bool useInAppBrowser = false;
+
+		if (useInAppBrowser || Application.isEditor || Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.WindowsPlayer) {
+			Application.OpenURL(request.urlWithQueryString);
+			// The external path calls completionHandler right away; the embedded path never calls
+			// it.
+			if (completionHandler != null) completionHandler();
+		} else {
+			WebViewImpl webView = null;
+			GameObject go = new GameObject();
+			go.name = "WebView_" + Random.Range(1000, 10000000).ToString("X");
+			// The component must live on a new GameObject because Unity creates MonoBehaviours
+			// only through AddComponent.
+			webView = go.AddComponent<WebView.WebViewAndroid>();
+
+			Debug.Log("New web view: " + go.name + "->" + webView.GetType().Name);
+			webView.debugEnabled = true;
+			webView.LoadRequest(request);
+		}
+	}
+
+	private class WebViewImplDefault : WebViewImpl {
+
+		public override void InitInternal(){
+		}
+
+		public override void SetCenterPositionWithScale(Vector2 center, Vector2 scale){
+		}
+
+		public override void SetMargins (int left, int top, int right, int bottom)
+		{
+		}
+
+		public override void SetVisibility (bool v)
+		{
+		}
+
+		protected override void LoadRequestInternal (WebViewRequest request)
+		{
+		}
+
+		public override void EvaluateJS (string js)
+		{
+		}
+	}
+
+	private class WebViewAndroid : WebViewImpl {
+
+		AndroidJavaObject webView;
+
+		public WebViewAndroid(){
+			// The object's name is passed to the Java plugin so it can send callbacks back to this
+			// GameObject by name.
+			webView = new AndroidJavaObject("com.wildcard.core.WebViewPlugin", name);
+		}
+
+		public override void InitInternal() {
+			webView.Call("Init");
+		}
+
+		public override void SetCenterPositionWithScale(Vector2 center, Vector2 scale){
+		}
+
+		public override void SetMargins (int left, int top, int right, int bottom)
+		{
+			webView.Call("SetMargins", left, top, right, bottom);
+		}
+
+		public override void SetVisibility (bool v)
+		{
+			webView.Call("SetVisibility", v);
+		}
+
+		protected override void LoadRequestInternal (WebViewRequest request)
+		{
+			if (request.requestType == WebViewRequest.RequestType.GET) {
+				webView.Call("LoadURL", request.url);
+			} else {
+				webView.Call("PostURL", request.url, request.postData);
+			}
+		}
+
+		public override void EvaluateJS (string js) 
+		{
+			// Script runs by loading a javascript: URL in the current page.
+			webView.Call("LoadURL", "javascript:" + js);
+		}
+
+		protected void OnDestroy(){
+			webView.Call("Destroy");
+			webView.Dispose();
+		}
+	}
+}
+
+
+
+/// <summary>
+/// The constructor is private, so requests are created only through GetRequest or PostRequest.
+/// </summary>
+public class WebViewRequest {
+
+	public string url;
+	public RequestType requestType;
+	public string postData;
+	Dictionary<string,string> postParams;
+
+	public enum RequestType
+	{
+		GET, POST
+	}
+
+	WebViewRequest(){
+	}
+
+	/// <summary>
+	/// Only PostRequest sets postParams, so a GET request returns the bare url. Each value is
+	/// escaped; keys are not.
+	/// </summary>
+	public string urlWithQueryString {
+		get {
+			var sb = new StringBuilder();
+			sb.Append(url);
+			if (postParams == null || postParams.Count == 0) {
+				return sb.ToString();
+			}
+			sb.Append('?');
+			bool first = true;
+			foreach (var key in postParams.Keys) {
+				if(!first) {
+					sb.Append("&");
+				}
+				first = false;
+				sb.AppendFormat("{0}={1}",key,WWW.EscapeURL(postParams[key]));
+			}
+			return sb.ToString();
+		}
+	}
+
+
+	public static WebViewRequest GetRequest(string url) {
+		var r = new WebViewRequest();
+		r.requestType = RequestType.GET;
+		r.url = url;
+		return r;
+	}
+
+	public static WebViewRequest PostRequest(string url, Dictionary<string,string> postData) {
+		var r = new WebViewRequest();
+		r.requestType = RequestType.POST;
+		r.url = url;
+
+		Debug.Log(JsonConvert.SerializeObject(postData));
+
+		r.postParams = postData;
+		var sb = new StringBuilder();
+		foreach (var key in postData.Keys) {
+			if(sb.Length != 0) {
+				sb.Append("&");
+			}
+			// Values are joined without escaping, unlike urlWithQueryString. A null postData
+			// throws here.
+			sb.AppendFormat("{0}={1}",key,postData[key]);
+		}
+
+		r.postData = sb.ToString();
+
+		Debug.Log ("WebViewRequest.postData: " + r.postData);
+		return r;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to DialogController; all behaviour is inherited.
+/// </summary>
+public class animationAutoDismiss : DialogController {
+
+
+}
