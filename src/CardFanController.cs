@@ -287,8 +287,8 @@ public class CardFanController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Picks the slot whose union with cardRect has the largest area; returns -1 only when there
-	/// are no slots or every union has zero area.
+	/// Picks the slot whose overlap with cardRect has the largest area; returns -1 only when there
+	/// are no slots or every overlap has zero area.
 	/// </summary>
 	private int GetPositionIndexForRect(Rect cardRect) {
 		int result = -1;

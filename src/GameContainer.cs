@@ -319,7 +319,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         {
             StartCoroutine(ApplyGoldenHandPlayMove(move as GoldenHandPlayMove));
         }
-        else if (move.Type == MoveType.Card)
+        else if (move.Type == MoveType.CardPlay)
         {
             StartCoroutine(ApplyCardMove((CardMove)move));
         }
@@ -1913,7 +1913,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
 
         Rect ccRect = GetRectInLocalCoords(draggingCard.transform);
 
-        // Intersection returns the union of the two rects, so these areas are not true overlaps.
+        // Each area is the overlap of the card with the hand or a drop location.
         float handOverlapArea = Intersection(ccRect, handControllers[0].transform).Area();
         float discardOverlapArea1 = Intersection(ccRect, discardDialogController.dropLocations[0].transform).Area();
         float discardOverlapArea2 = Intersection(ccRect, discardDialogController.dropLocations[1].transform).Area();

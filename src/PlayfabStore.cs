@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Cribbage;
-using Cribbage.UI;
 
 using PlayFab.ClientModels;
 
