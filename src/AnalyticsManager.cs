@@ -95,14 +95,14 @@ public class AnalyticsManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Waits for reachability to leave NotReachable before logging App_Launch, so the Connectivity
+	/// Waits for the first reachability report before logging App_Launch, so the Connectivity
 	/// value reflects a real network state.
 	/// </summary>
 	IEnumerator RecordLaunchConnection()
 	{
 		// Before the session is initialized, there's no reachability
 		// so let's wait for that!
-		while(SystemInfoManager.CurrentReachability == NetworkReachability.NotReachable)
+		while(SystemInfoManager.CurrentReachability == SystemInfoManager.Reachability.Unknown)
 			yield return null;
 		
 		FacebookManager.LogAppEvent("App_Launch",1f,Parameters("Connectivity", SystemInfoManager.IsReachable ? "Online" : "Offline"));

@@ -582,7 +582,7 @@ public class AppController : MonoBehaviour
 		sharedController._StartGame(board);
 	}
 
-	public static void StartFirstGame(int difficulty)
+	public static void StartFirstGame(int difficulty = 0)
 	{
 		GameConfiguration config 	= new GameConfiguration(GameMode.Classic);
 		config.Difficulty			= difficulty;

@@ -8,5 +8,10 @@ public enum ChallengeState
 	Available,
 	Started,
 	Completed,
-	Collected
+	Collected,
+	/// <summary>
+	/// Other names of Initialized, a challenge that has not begun charging.
+	/// </summary>
+	Locked = Initialized,
+	Charged = Initialized
 }

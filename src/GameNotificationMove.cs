@@ -3,6 +3,8 @@ using Cribbage;
 
 public class GameNotificationMove
 {
+    public const string Name = GameNotifications.Move;
+
     public GameBoard gameBoard;
     public Move move;
 
@@ -14,7 +16,7 @@ public class GameNotificationMove
     /// Wraps the board and move into one object so listeners of "MoveNotification" get both from a
     /// single post.
     /// </summary>
-    public static void PostNotification(object sender, GameBoard gameBoard, Move move)
+    public static void PostNotification(object sender, GameBoard gameBoard, Move move = null)
     {
         GameNotificationMove notification = new GameNotificationMove();
         notification.gameBoard = gameBoard;

@@ -210,7 +210,7 @@ public class GameOverTally : MonoBehaviour
   {
     if (canDismiss)
     {
-      if (videoAdResult != VideoAdResult.NotApplicable)
+      if (videoAdResult != VideoAdResult.NotOffered)
       {
         AnalyticsManager.CVA_DoubleXP_Offered(videoAdResult.ToString());
       }

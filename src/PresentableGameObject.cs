@@ -36,6 +36,12 @@ public class PresentableGameObject : MonoBehaviour
 		return go.GetComponent<T>();
 	}
 
+	// Release a prefab that was loaded but not shown, such as one from an asset bundle.
+	public void Unload()
+	{
+		Destroy(gameObject);
+	}
+
 	// Remove and destroy this PresentableGameObject/
 	public virtual void Dismiss()
 	{

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 public class WebView {
 
-	public static void Show(WebViewRequest request, System.Action completionHandler) {
+	public static void Show(WebViewRequest request, System.Action completionHandler = null) {
 		// Held at false; desktop players and the editor still open the system browser.
 		bool useInAppBrowser = false;
 

@@ -1090,6 +1090,10 @@ namespace Cribbage {
         /// computer's count loses whatever CountMistakes returns. The crib reason text is built
         /// before points are added, and the hand reason after, but both use the same Points value.
         /// </summary>
+        public CountMove CountCards() {
+            return CountCards(CurrentPlayer, false);
+        }
+
         public CountMove CountCards(int player, bool addPoints) {
             CountMove result = new CountMove();
             if (stage == GameStage.CountCards) {

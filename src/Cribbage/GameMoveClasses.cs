@@ -522,6 +522,12 @@ namespace Cribbage
     [JsonObject(MemberSerialization.OptIn)]
     public class Player
     {
+        /// <summary>
+        /// Seats as Move.Player numbers them: the user and the opponent.
+        /// </summary>
+        public const int Player1 = PlayerIndex.User;
+        public const int Player2 = PlayerIndex.App;
+
         public Player()
         {
             playerId = 0;
