@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using PlayFab;
 using PlayFab.ClientModels;
 
-public class GoldenHandStoreItem : MonoBehaviour
+public class GoldenHandPurchaseButton : MonoBehaviour
 {
     private Button button;
 
