@@ -301,5 +301,10 @@ namespace UnityEngine
 			so.m_Name = "";
 			return so;
 		}
+
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
 	}
 }

@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Does the engine's part at launch: makes the objects that the first scene holds, with the values
+/// that the scene sets on them, before the player loop runs.
+/// </summary>
+public static class Launcher
+{
+	public const string TitleId = "C5B1";
+
+	/// <summary>
+	/// The first scene's objects. Each is made inactive, given its scene values, then activated, so
+	/// that Awake sees the values as it does in the engine.
+	/// </summary>
+	public static AppController CreateFirstScene()
+	{
+		Add<StorageManager>();
+		Add<PlayFabManager>(m =>
+		{
+			m.titleId = TitleId;
+			m.googleProjectId = "000000000000";
+			m.photonApplicationId = "photon-app";
+		});
+		Add<FacebookManager>();
+		Add<SessionManager>();
+		Add<AnalyticsManager>();
+		Add<AppsFlyerManager>();
+		Add<AdManager>();
+		Add<StoreManager>();
+		Add<PurchaseManager>();
+		Add<CurrencyManager>();
+		Add<UnlockManager>();
+		Add<LeagueManager>();
+		Add<ChallengeManager>();
+		Add<PerkManager>();
+		Add<SpecialOfferManager>();
+		Add<GoldenHandManager>();
+		Add<LocalNotificationManager>();
+		Add<NewsManager>(m =>
+		{
+			m.iOSApplicationID = "000000000";
+			m.androidApplicationID = "com.example.cardgame";
+		});
+		Add<PhotonManager>();
+		Add<SoundManager>(m => m.config = ScriptableObject.CreateInstance<SoundManagerConfig>());
+		Add<QualityManager>();
+		Add<CardFactory>();
+		Add<AppManager>();
+		return Add<AppController>();
+	}
+
+	static T Add<T>(Action<T> setUp = null) where T : MonoBehaviour
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T component = go.AddComponent<T>();
+		if (setUp != null)
+		{
+			setUp(component);
+		}
+		go.SetActive(true);
+		return component;
+	}
+}
