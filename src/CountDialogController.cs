@@ -58,7 +58,7 @@ public class CountDialogController : DialogController {
 
 	protected virtual string TitleText() {
 		string result = null;
-		if (Board.Stage == GameStage.CountCrib) {
+		if (Board.Stage == GameStage.CountCrib || Board.Stage == GameStage.MugCrib) {
 			result = cribCountText;
 		} else {
 			result = cardCountText;
@@ -73,10 +73,11 @@ public class CountDialogController : DialogController {
 	
 	protected virtual void LoadCards() {
 		CardCollection handCards;
-		if (Board.Stage == GameStage.CountCrib) {
+		// As a mug dialog (Muggins) it shows the count being mugged.
+		if (Board.Stage == GameStage.CountCrib || Board.Stage == GameStage.MugCrib) {
 			handCards = Board.CribCards;
 		} else {
-			handCards = Board.PlayerHands[Board.CurrentPlayer];
+			handCards = Board.PlayerHands[Board.Stage == GameStage.MugHand ? Board.CountMove.Player : Board.CurrentPlayer];
 		}
 		SetHand(handCards);
 		SetTopCard(Board.TopCard);

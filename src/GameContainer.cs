@@ -73,6 +73,10 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
     [SerializeField]
     protected PlayScoreIndicator playScoreIndicator;
     [SerializeField]
+    protected PostMugNotification postMugNotification;
+    [SerializeField]
+    protected NoMugNotification noMugNotification;
+    [SerializeField]
     protected RectTransform deckImage;
 
     protected GameBoard board;
@@ -285,7 +289,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
     /// animation cannot start a second move. Every branch ends in SignalMoveCompleted, sometimes
     /// only after a dialog, notification or callback finishes.
     /// </summary>
-    public void ApplyMove(Move move, Action<Move> completionHandler)
+    public virtual void ApplyMove(Move move, Action<Move> completionHandler)
     {
         UserInputEnabled = false;
 
@@ -345,7 +349,19 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
 
     protected virtual void HandleAdditionalMoveType(Move move)
     {
-        Debug.LogError("Don't know how to apply " + move.Type);
+        // Muggins: a mug or its refusal ends like a count, after its notification (scene objects).
+        if (move.Type == MoveType.Mug)
+        {
+            postMugNotification.Show((MugMove)move, () => { pegBoardController.SyncPegsToBoard(); CountNotificationFinished(move); });
+        }
+        else if (move.Type == MoveType.NoMug)
+        {
+            noMugNotification.Show(() => CountNotificationFinished(move));
+        }
+        else
+        {
+            Debug.LogError("Don't know how to apply " + move.Type);
+        }
     }
 
     private IEnumerator ApplyCutMove(CutMove move)
@@ -968,7 +984,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         yield return StartCoroutine(DisplayExplanationScoreNotification(move));
     }
 
-    public void ShowDiscardDialog()
+    public virtual void ShowDiscardDialog()
     {
         // Only one discard dialog exists at a time; calling again while it is open does nothing.
         if (discardDialogController == null)
@@ -1019,7 +1035,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         }
     }
 
-    public void ShowCountDialog()
+    public virtual void ShowCountDialog()
     {
         if (board.Stage == GameStage.CountCrib)
         {
@@ -1067,6 +1083,28 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         move.Points = controller.Count;
         move.Autocount = false;
         MakeMove(move);
+    }
+
+    /// <summary>
+    /// Muggins: in the count dialog the user enters the total they see in the opponent's count; a
+    /// total above the points counted is a mug, any other lets the count stand.
+    /// </summary>
+    public virtual void ShowMugDialog()
+    {
+        ShowCountDialogInternal((CountDialogController controller) =>
+        {
+            MugginsGameBoard mugginsBoard = (MugginsGameBoard)board;
+            if (controller.Count > mugginsBoard.CountMove.Points)
+            {
+                MugMove move = mugginsBoard.GetMugMove();
+                move.Points = controller.Count;
+                MakeMove(move);
+            }
+            else
+            {
+                MakeMove(mugginsBoard.GetNoMugMove());
+            }
+        });
     }
     private void ClearHint()
     {
@@ -1265,7 +1303,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         }
     }
 
-    private void CountNotificationFinished(CountMove move)
+    private void CountNotificationFinished(Move move)
     {
         // After the last count the table is cleared and the round summary is shown; otherwise only
         // the counted hand is removed.
@@ -1798,7 +1836,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         return val;
     }
 
-    public void HandleGameOver()
+    public virtual void HandleGameOver()
     {
         board.EndGame();
 
