@@ -339,9 +339,9 @@ public class StorageManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Allowed: primitives, enums, common value types, string, object, and types from this assembly
-    /// or GameBoard's. Arrays and generics are allowed only when every element or argument type is
-    /// allowed too.
+    /// Allowed: primitives, enums, common value types, string, object, ArrayList (whose items carry
+    /// their own types), and types from this assembly or GameBoard's. Arrays and generics are
+    /// allowed only when every element or argument type is allowed too.
     /// </summary>
     private static bool IsKnownType(Type type) {
         if (type == null) {
@@ -367,7 +367,7 @@ public class StorageManager : MonoBehaviour
         }
         return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object)
             || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(DateTimeOffset)
-            || type == typeof(TimeSpan) || type == typeof(Guid)
+            || type == typeof(TimeSpan) || type == typeof(Guid) || type == typeof(System.Collections.ArrayList)
             || type.Assembly == typeof(StorageManager).Assembly || type.Assembly == typeof(GameBoard).Assembly;
     }
 
