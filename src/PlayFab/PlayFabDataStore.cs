@@ -303,12 +303,13 @@ public static class PlayFabDataStore {
         return null;
     }
     /// <summary>
-    /// Items are appended as given, with no merging of an existing ItemId. The setter then persists
-    /// the whole array immediately.
+    /// An item replaces the entry with its ItemInstanceId (a consumable's uses stack on one
+    /// instance), others are appended. The setter then persists the whole array immediately.
     /// </summary>
     public static void AddInventoryItems(List<ItemInstance> items) {
         List<ItemInstance> newInventory = new List<ItemInstance>(inventory);
         for (int i = 0; i < items.Count; i++) {
+            newInventory.RemoveAll(item => item.ItemInstanceId == items[i].ItemInstanceId);
             newInventory.Add(items[i]);
         }
         inventory = newInventory.ToArray();

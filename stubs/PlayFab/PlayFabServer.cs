@@ -17,7 +17,8 @@ namespace PlayFab
 {
 	public static class PlayFabServer
 	{
-		// Stand-in only: the billing stand-in sets this to tell receipts (and real-money order ids) it issued as paid.
+		// Stand-in only: the billing stand-in (UnityEngine.Purchasing.Billing) sets this to tell the purchase data it
+		// issued as paid (it issues no real-money order ids, so those stay refused).
 		public static Func<string, bool> IsPaidReceipt = receipt => false;
 
 		// Coins paid for each level gained (the amount the level-up dialog shows, AppController.LevelUpCoinReward).
@@ -546,6 +547,13 @@ namespace PlayFab
 		}
 
 		// ---- catalogs, stores and purchases
+
+		// Stand-in only: the billing stand-in's price list, the primary catalog's items with a real-money price.
+		internal static CatalogItem RealMoneyItem(string itemId)
+		{
+			var item = CatalogVersion(null).Find(i => i.ItemId == itemId);
+			return item != null && item.VirtualCurrencyPrices.ContainsKey(RealMoney) ? item : null;
+		}
 
 		internal static GetCatalogItemsResult GetCatalogItems(GetCatalogItemsRequest request)
 		{

@@ -1,5 +1,5 @@
-// Stand-in for the engine's in-app purchase product types (UnityEngine.Purchasing): plain data that a
-// billing stand-in fills in.
+// Stand-in for the engine's in-app purchase product types (UnityEngine.Purchasing): plain data that the
+// billing stand-in (Purchasing.cs) fills in.
 namespace UnityEngine.Purchasing
 {
 	public class ProductDefinition
@@ -44,6 +44,12 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; internal set; }
 		public string receipt { get; internal set; }
+		public bool availableToPurchase { get; internal set; }
+
+		public bool hasReceipt
+		{
+			get { return !string.IsNullOrEmpty(receipt); }
+		}
 	}
 
 	public class PurchaseEventArgs
