@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Does the engine's part at launch: makes the objects that the first scene holds, with the values
@@ -11,11 +12,12 @@ public static class Launcher
 
 	/// <summary>
 	/// The first scene's objects. Each is made inactive, given its scene values, then activated, so
-	/// that Awake sees the values as it does in the engine.
+	/// that Awake sees the values as it does in the engine. StorageManager is not among them: it
+	/// makes its own object on first use.
 	/// </summary>
 	public static AppController CreateFirstScene()
 	{
-		Add<StorageManager>();
+		SceneManager.sceneLoaded += PlaceSceneObjects;
 		Add<PlayFabManager>(m =>
 		{
 			m.titleId = TitleId;
@@ -47,7 +49,20 @@ public static class Launcher
 		Add<QualityManager>();
 		Add<CardFactory>();
 		Add<AppManager>();
+		Add<ReviewManager>();
 		return Add<AppController>();
+	}
+
+	/// <summary>
+	/// Of the later scenes' contents (art and animation), only the intro's controller is made: its
+	/// end, by the next scene or the application's quit, marks the intro as seen.
+	/// </summary>
+	static void PlaceSceneObjects(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name == "Intro")
+		{
+			Add<IntroAnimationController>();
+		}
 	}
 
 	static T Add<T>(Action<T> setUp = null) where T : MonoBehaviour

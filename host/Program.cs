@@ -1,10 +1,11 @@
 using System;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Starts the game: `dotnet run --project host [seconds]` runs until the game quits, or for the
-/// seconds given.
+/// seconds given, then tells how the start ended and quits the player.
 /// </summary>
 public static class Program
 {
@@ -14,5 +15,9 @@ public static class Program
 		Debug.Log("Data folder: " + EngineHost.DataPath);
 		Launcher.CreateFirstScene();
 		EngineHost.Run(seconds);
+		Debug.Log(string.Format("Start: scene {0}, first session {1}, signed in {2}, PlayFabId {3}, new account {4}, coins {5}, level {6}",
+			SceneManager.GetActiveScene().name, SessionManager.IsFirstSession, PlayFabManager.IsLoggedIn, PlayFabManager.PlayFabId,
+			PlayFabManager.IsNewAccount, PlayFabManager.CoinBalance, PlayFabManager.ExperienceLevel));
+		EngineHost.Shutdown();
 	}
 }

@@ -840,6 +840,7 @@ public class PlayFabManager : MonoBehaviour {
 		}
 
 		if( error != null ) {
+			currentState = State.Initializing;
 			Debug.LogError( "Error logging in player: " + error.ErrorMessage );
 			AnalyticsManager.Health_PF_Login_Attempt( error.Error.ToString() );
 			if( handler != null ) {

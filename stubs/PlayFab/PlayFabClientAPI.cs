@@ -1,5 +1,6 @@
 // Stand-in for the game server client SDK's API surface (PlayFab): PlayFabClientAPI, errors, settings and
-// the push plugin. Each call is answered by the in-process PlayFabServer on a later frame.
+// the push plugin. Each call is answered by the in-process PlayFabServer on a later frame (an error while the
+// device has no network).
 using System;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -30,7 +31,8 @@ namespace PlayFab
 		InvalidPaymentProvider,
 		InvalidReceipt,
 		ReceiptAlreadyUsed,
-		ContentNotFound
+		ContentNotFound,
+		ServiceUnavailable
 	}
 
 	public class PlayFabError
@@ -53,6 +55,10 @@ namespace PlayFab
 				PlayFabError error = null;
 				try
 				{
+					if (!com.wildcard.core.SystemInfo.IsOnline)
+					{
+						throw new PlayFabServer.Failure(PlayFabErrorCode.ServiceUnavailable, "Cannot reach the game server: the device has no network");
+					}
 					if (string.IsNullOrEmpty(PlayFabSettings.TitleId))
 					{
 						throw new PlayFabServer.Failure(PlayFabErrorCode.InvalidTitleId, "The title id is not set");

@@ -139,6 +139,15 @@ namespace UnityEngine
 			return done();
 		}
 
+		// The player's end (after Run, or a test's launch): every object is destroyed, the newest
+		// first, with OnDisable and OnDestroy, as when the application quits.
+		public static void Shutdown()
+		{
+			List<GameObject> roots = s_GameObjects.FindAll(go => ReferenceEquals(go.transform.m_Parent, null));
+			for (int i = roots.Count - 1; i >= 0; i--)
+				DestroyNow(roots[i]);
+		}
+
 		// For tests: destroys every object and clears queues, the PlayerPrefs cache, time and the quit flag.
 		public static void Reset()
 		{

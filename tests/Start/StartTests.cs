@@ -1,0 +1,97 @@
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Device = com.wildcard.core.SystemInfo;
+
+namespace Tests.Start
+{
+	public class StartTests
+	{
+		static bool s_Dropped;
+
+		static string Scene
+		{
+			get { return SceneManager.GetActiveScene().name; }
+		}
+
+		// A first launch: the intro, a new account signed in; the server then keeps 25 coins and level 2.
+		static void FirstLaunch()
+		{
+			TestGame.Boot();
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && PlayFabManager.CoinBalance > 0);
+			Assert.Equal("Intro", Scene);
+			Assert.True(SessionManager.IsFirstSession);
+			Assert.True(PlayFabManager.IsNewAccount);
+			PlayFabManager.CollectCoinReward(25);
+			PlayFabManager.UpdateExperience(2, 40);
+			EngineHost.RunUntil(() => false, 10);
+			EngineHost.Shutdown();
+		}
+
+		// A returning launch: the Loading scene, the same account signed in, the server's data loaded.
+		static void ReturningLaunch()
+		{
+			TestGame.Boot();
+			int cachedCoins = PlayFabManager.CoinBalance;
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && PlayFabManager.CoinBalance != cachedCoins);
+			Assert.Equal("Loading", Scene);
+			Assert.False(SessionManager.IsFirstSession);
+			Assert.False(PlayFabManager.IsNewAccount);
+			Assert.Equal(cachedCoins + 25, PlayFabManager.CoinBalance);
+			Assert.Equal(2, PlayFabManager.ExperienceLevel);
+			Assert.Empty(TestGame.Errors.FindAll(e => e.Contains("logging in") || e.Contains("onClientLogin")));
+		}
+
+		[Fact]
+		public void FirstLaunchThenReturningPlayer()
+		{
+			string folder = Fresh.NewDataFolder();
+			Fresh.Run(folder, FirstLaunch);
+			Fresh.Run(folder, ReturningLaunch);
+		}
+
+		// Without a network the first launch waits: no intro, no account, until the network returns.
+		static void OfflineFirstLaunch()
+		{
+			Device.ReachabilityOverride = "NotReachable";
+			TestGame.Boot();
+			EngineHost.RunUntil(() => false, 300);
+			Assert.False(SystemInfoManager.IsReachable);
+			Assert.NotEqual("Intro", Scene);
+			Assert.False(PlayFabManager.IsLoggedIn);
+			Device.ReachabilityOverride = "ReachableViaWWAN";
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn);
+			Assert.Equal("Intro", Scene);
+			EngineHost.Shutdown();
+		}
+
+		// The network drops while a returning player's login is on its way: the refusal is logged and
+		// the login is tried again once the network is back.
+		static void LoginRefusedThenRetried()
+		{
+			Application.logMessageReceived += (message, stackTrace, type) =>
+			{
+				if (!s_Dropped && message.StartsWith("PlayFabManager: titleId"))
+				{
+					s_Dropped = true;
+					Device.ReachabilityOverride = "NotReachable";
+				}
+			};
+			TestGame.Boot();
+			TestGame.RunUntil(() => TestGame.Errors.Exists(e => e.StartsWith("Error logging in player")));
+			Assert.False(PlayFabManager.IsLoggedIn);
+			Device.ReachabilityOverride = "ReachableViaWiFi";
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn);
+			Assert.Equal("Loading", Scene);
+		}
+
+		[Fact]
+		public void WithoutNetworkTheStartWaitsAndRetries()
+		{
+			string folder = Fresh.NewDataFolder();
+			Fresh.Run(folder, OfflineFirstLaunch);
+			Fresh.Run(folder, LoginRefusedThenRetried);
+		}
+	}
+}
