@@ -48,8 +48,9 @@ public class GameController : MonoBehaviour, GameContainerDelegate
 	}
 
 	/// <summary>
-	/// Asks the computer, the board or the user for the next move. At CountDone the container is
-	/// showing the round summary, whose end goes on through GameContainerRoundSummaryFinished.
+	/// Asks the computer, the board or the user for the next move. At the user's InitialCut the
+	/// container already waits for the cut; at CountDone it shows the round summary, whose end goes
+	/// on through GameContainerRoundSummaryFinished.
 	/// </summary>
 	void NextMove()
 	{
@@ -59,7 +60,7 @@ public class GameController : MonoBehaviour, GameContainerDelegate
 			return;
 		}
 
-		// The user cuts first, from the deck that the container lays out on load; then the computer.
+		// The user cuts first (currentPlayer starts at 0), then the computer.
 		if (board.Stage == GameStage.InitialCut && board.IsComputerTurn)
 		{
 			board.UpdateStage(GameStage.CutForDealer);

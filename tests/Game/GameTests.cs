@@ -96,8 +96,8 @@ namespace Tests.Game
 
 	public class GameTests
 	{
-		// Launches the game; a game scene, once loaded, gets its controller and container. The
-		// launch settles first, since AppController loads its own first scene on frame 2.
+		// Launches the game and waits for the sign-in, as a player would before choosing a game; a
+		// game scene, once loaded, gets its controller and container.
 		static void Launch()
 		{
 			TestGame.Boot();
@@ -111,7 +111,7 @@ namespace Tests.Game
 					go.SetActive(true);
 				}
 			};
-			EngineHost.RunUntil(() => false, 10);
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn);
 		}
 
 		// Starts or resumes a game, plays it out and checks the end that holds for every deal.
