@@ -1086,25 +1086,29 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
     }
 
     /// <summary>
-    /// Muggins: in the count dialog the user enters the total they see in the opponent's count; a
-    /// total above the points counted is a mug, any other lets the count stand.
+    /// Muggins: in the count dialog the user enters the total they see in the opponent's count.
     /// </summary>
     public virtual void ShowMugDialog()
     {
         ShowCountDialogInternal((CountDialogController controller) =>
         {
-            MugginsGameBoard mugginsBoard = (MugginsGameBoard)board;
-            if (controller.Count > mugginsBoard.CountMove.Points)
-            {
-                MugMove move = mugginsBoard.GetMugMove();
-                move.Points = controller.Count;
-                MakeMove(move);
-            }
-            else
-            {
-                MakeMove(mugginsBoard.GetNoMugMove());
-            }
+            MakeMove(MugMoveForTotal(controller.Count));
         });
+    }
+
+    /// <summary>
+    /// A total above the points counted is a mug, any other lets the count stand.
+    /// </summary>
+    protected Move MugMoveForTotal(int total)
+    {
+        MugginsGameBoard mugginsBoard = (MugginsGameBoard)board;
+        if (total <= mugginsBoard.CountMove.Points)
+        {
+            return mugginsBoard.GetNoMugMove();
+        }
+        MugMove move = mugginsBoard.GetMugMove();
+        move.Points = total;
+        return move;
     }
     private void ClearHint()
     {

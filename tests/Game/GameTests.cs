@@ -74,11 +74,8 @@ namespace Tests.Game
 
 		public override void ShowMugDialog()
 		{
-			// As the mug dialog: a total above the points counted mugs, any other declines.
-			MugginsGameBoard muggins = (MugginsGameBoard)board;
-			MugMove mug = muggins.GetMugMove();
-			mug.Points = muggins.CountMove.TotalPoints + UnityEngine.Random.Range(-1, 2);
-			Play(mug.Points > muggins.CountMove.Points ? (Move)mug : muggins.GetNoMugMove());
+			// The total entered is the count's own, off by up to one either way.
+			Play(MugMoveForTotal(board.CountMove.TotalPoints + UnityEngine.Random.Range(-1, 2)));
 		}
 
 		// The game-over screen is a prefab; its end exits the game.
