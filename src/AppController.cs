@@ -81,6 +81,11 @@ public class AppController : MonoBehaviour
 
 			NotificationManager.PostNotification(PlayerChangedNotification);
 		});
+
+		// Logs the cached news stories each time the news server's answer has updated them.
+		NotificationManager.AddObserver(NewsManager.NewsManagerUpdated, delegate(Notification n) {
+			DumpMessages();
+		});
 	}
 
 	IEnumerator Start()

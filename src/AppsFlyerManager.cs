@@ -26,7 +26,7 @@ public class AppsFlyerManager : MonoBehaviour {
 	}
 	
 	public static void TrackRichEvent(string eventName, Dictionary<string, string> parameters) {
-		s_sharedManager.TrackRichEvent(eventName, parameters);
+		sharedManager.TrackRichEvent(eventName, parameters);
 	}
 	
 	void Start() {

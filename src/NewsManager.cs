@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 public class NewsManager : MonoBehaviour {
 	public const string NewsManagerUpdated = "newsManagerUpdated";
-	private const string kUrl = "http://localhost:3000/story";
+	public string url = "http://localhost:3000/story";
 	private const float kNewsRefreshTime = 120.0f;
 
 	private float refreshTime;
@@ -92,7 +92,7 @@ public class NewsManager : MonoBehaviour {
 		// Store Data
 		byte[] data = GetUploadData();
 
-		var request = new UnityWebRequest(kUrl);	
+		var request = new UnityWebRequest(url);	
 		request.SetRequestHeader("accept", "application/json");
 		request.SetRequestHeader("Content-type", "application/json");
 		request.SetRequestHeader("bundle-id", SystemInfoManager.BundleIdentifier);

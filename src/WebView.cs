@@ -57,7 +57,7 @@ public class WebView {
 
 		AndroidJavaObject webView;
 
-		public WebViewAndroid(){
+		void Awake(){
 			// The object's name is passed to the Java plugin so it can send callbacks back to this
 			// GameObject by name.
 			webView = new AndroidJavaObject("com.wildcard.core.WebViewPlugin", name);

@@ -57,6 +57,12 @@ namespace UnityEngine
 
 		internal static bool s_QuitRequested;
 
+		// Stand-in only: whether the game asked to quit (the player loop then stops).
+		public static bool QuitRequested
+		{
+			get { return s_QuitRequested; }
+		}
+
 		// Stand-in only: every URL the game asked to open, in order (nothing is opened).
 		public static readonly List<string> OpenedURLs = new List<string>();
 

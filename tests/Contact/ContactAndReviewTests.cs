@@ -1,0 +1,51 @@
+using System;
+using System.Text;
+using com.wildcard.core;
+using Newtonsoft.Json.Linq;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Contact
+{
+	public class ContactAndReviewTests
+	{
+		[Fact]
+		public void ContactPostsTheDiagnosticsAndTheReviewPromptFollowsItsRules()
+		{
+			Fresh.Run(() =>
+			{
+				TestGame.Boot();
+				TestGame.RunUntil(() => PlayFabManager.IsLoggedIn);
+
+				// The sidebar's contact opens the support page in a web view, posting the diagnostics.
+				GameObject go = new GameObject("Sidebar");
+				go.AddComponent<Animator>();
+				SidebarController sidebar = go.AddComponent<SidebarController>();
+				sidebar.sidebar = go.transform;
+				sidebar.UserSelectedContact();
+				TestGame.RunUntil(() => WebViewPlugin.Pages.Count > 0);
+				WebViewPlugin.Page page = WebViewPlugin.Pages[0];
+				Assert.Equal("https://www.support.example/game_support/support/UltimateCribbage_CS.php", page.Url);
+				Assert.StartsWith("parameters=", page.PostData);
+				JObject diagnostics = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(page.PostData.Substring("parameters=".Length))));
+				Assert.Equal(PlayFabManager.PlayFabId, (string)diagnostics["playFabId"]);
+				Assert.Equal(0f, Time.timeScale);
+
+				// The review prompt waits for level 4, fewer than four declines and a level not prompted at before.
+				Assert.False(ReviewManager.ShowReview());
+				for (int i = 0; i < 3; i++)
+					LevelManager.IncrementLevel();
+				ReviewManager.DeclinedCount = 4;
+				Assert.False(ReviewManager.ShowReview());
+				ReviewManager.DeclinedCount = 0;
+				ReviewManager.LastLevelDisplayed = 4;
+				Assert.False(ReviewManager.ShowReview());
+				LevelManager.IncrementLevel();
+				// The prompt's prefab is an engine asset that is not shipped, so showing it stops there.
+				Assert.Throws<ArgumentException>(() => ReviewManager.ShowReview());
+				Assert.Equal(5, ReviewManager.LastLevelDisplayed);
+			});
+		}
+	}
+}
