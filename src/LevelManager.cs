@@ -118,7 +118,7 @@ public class LevelManager
 		while (sub > 0)
 		{
 			LevelDefinition def = LevelManager.GetDefinitionForLevel(lv);
-			int change = Mathf.Min(sub, (def.xpThreshold - awardedXP));
+			int change = Mathf.Min(sub, (def.xpThreshold - awarded));
 			awarded += change;
 			
 			if (def.xpThreshold <= awarded)

@@ -1886,6 +1886,7 @@ public class PlayFabManager : MonoBehaviour {
 			var error = new ScriptExecutionError();
 			error.Error = "NotLoggedInError";
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;
@@ -1903,6 +1904,7 @@ public class PlayFabManager : MonoBehaviour {
 			var result = new ExecuteCloudScriptResult();
 			var error = new ScriptExecutionError();
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;

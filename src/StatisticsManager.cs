@@ -146,8 +146,8 @@ public class StatisticsManager
     {
         if (iWon)
         {
-            // Skunk is tested first, so a game flagged both ways is recorded as a skunk.
-            if (isSkunk)
+            // Every double skunk is also a skunk, so a skunk counts only when it is not double.
+            if (isSkunk && !isDoubleSkunk)
             {
                 return StatisticType.VictorySkunk;
             }
@@ -159,7 +159,7 @@ public class StatisticsManager
             return StatisticType.Victory;
         }
 
-        if (isSkunk)
+        if (isSkunk && !isDoubleSkunk)
         {
             return StatisticType.LossSkunk;
         }

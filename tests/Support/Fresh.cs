@@ -34,7 +34,10 @@ namespace Tests.Support
 			}
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
 
-			Assembly tests = new ProgramContext().LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
+			ProgramContext context = new ProgramContext();
+			// Type names in stored JSON are then resolved to the fresh program's assemblies.
+			using IDisposable scope = context.EnterContextualReflection();
+			Assembly tests = context.LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
 			Type type = tests.GetType(method.DeclaringType.FullName, true);
 			MethodInfo copy = type.GetMethod(method.Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			object target = copy.IsStatic ? null : Activator.CreateInstance(type, true);
