@@ -34,10 +34,7 @@ namespace Tests.Support
 			}
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
 
-			ProgramContext context = new ProgramContext();
-			// Type names in stored JSON are then resolved to the fresh program's assemblies.
-			using IDisposable scope = context.EnterContextualReflection();
-			Assembly tests = context.LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
+			Assembly tests = new ProgramContext().LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
 			Type type = tests.GetType(method.DeclaringType.FullName, true);
 			MethodInfo copy = type.GetMethod(method.Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			object target = copy.IsStatic ? null : Activator.CreateInstance(type, true);
@@ -56,7 +53,8 @@ namespace Tests.Support
 			protected override Assembly Load(AssemblyName name)
 			{
 				string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-				if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host" || name.Name == "Tests")
+				// Newtonsoft.Json too: it caches the types it resolves from type names in stored JSON.
+				if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host" || name.Name == "Tests" || name.Name == "Newtonsoft.Json")
 				{
 					return LoadFromAssemblyPath(path);
 				}
