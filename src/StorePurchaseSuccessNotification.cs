@@ -12,15 +12,6 @@ public class StorePurchaseSuccessNotification : PresentableCanvas
     {
         // Fields are set on a fresh instance straight after Instantiate.
         GameObject prefab = Resources.Load<GameObject>("Prefabs/StorePurchaseSuccess");
-        // Without the prefab nothing is shown and the handler runs at once.
-        if (prefab == null)
-        {
-            if (handler != null)
-            {
-                handler();
-            }
-            return;
-        }
         GameObject go = Instantiate(prefab);
         StorePurchaseSuccessNotification canvas = go.GetComponent<StorePurchaseSuccessNotification>();
         canvas.completionHandler = handler;
