@@ -840,6 +840,7 @@ public class PlayFabManager : MonoBehaviour {
 		}
 
 		if( error != null ) {
+			currentState = State.Initializing;
 			Debug.LogError( "Error logging in player: " + error.ErrorMessage );
 			AnalyticsManager.Health_PF_Login_Attempt( error.Error.ToString() );
 			if( handler != null ) {
@@ -1886,6 +1887,7 @@ public class PlayFabManager : MonoBehaviour {
 			var error = new ScriptExecutionError();
 			error.Error = "NotLoggedInError";
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;
@@ -1903,6 +1905,7 @@ public class PlayFabManager : MonoBehaviour {
 			var result = new ExecuteCloudScriptResult();
 			var error = new ScriptExecutionError();
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;

@@ -53,7 +53,8 @@ namespace Tests.Support
 			protected override Assembly Load(AssemblyName name)
 			{
 				string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-				if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host" || name.Name == "Tests")
+				// Newtonsoft.Json too: it caches the types it resolves from type names in stored JSON.
+				if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host" || name.Name == "Tests" || name.Name == "Newtonsoft.Json")
 				{
 					return LoadFromAssemblyPath(path);
 				}
