@@ -1,4 +1,3 @@
-using System;
 using Facebook.Unity;
 using PlayFab.ClientModels;
 using Tests.Support;
