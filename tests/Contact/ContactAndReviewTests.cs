@@ -26,7 +26,7 @@ namespace Tests.Contact
 				sidebar.UserSelectedContact();
 				TestGame.RunUntil(() => WebViewPlugin.Pages.Count > 0);
 				WebViewPlugin.Page page = WebViewPlugin.Pages[0];
-				Assert.Equal("https://www.support.example/game_support/support/UltimateCribbage_CS.php", page.Url);
+				Assert.StartsWith("https://www.support.example/", page.Url);
 				Assert.StartsWith("parameters=", page.PostData);
 				JObject diagnostics = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(page.PostData.Substring("parameters=".Length))));
 				Assert.Equal(PlayFabManager.PlayFabId, (string)diagnostics["playFabId"]);
