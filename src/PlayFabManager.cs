@@ -1887,6 +1887,7 @@ public class PlayFabManager : MonoBehaviour {
 			var error = new ScriptExecutionError();
 			error.Error = "NotLoggedInError";
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;
@@ -1904,6 +1905,7 @@ public class PlayFabManager : MonoBehaviour {
 			var result = new ExecuteCloudScriptResult();
 			var error = new ScriptExecutionError();
 			error.Message = NotLoggedInError.ErrorMessage;
+			result.Error = error;
 
 			handler( result );
 			return;
