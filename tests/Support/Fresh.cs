@@ -34,7 +34,10 @@ namespace Tests.Support
 			}
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataFolder);
 
-			Assembly tests = new ProgramContext().LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
+			ProgramContext context = new ProgramContext();
+			// Type names nested in others (a generic's arguments) then resolve in the program too.
+			using IDisposable scope = context.EnterContextualReflection();
+			Assembly tests = context.LoadFromAssemblyPath(typeof(Fresh).Assembly.Location);
 			Type type = tests.GetType(method.DeclaringType.FullName, true);
 			MethodInfo copy = type.GetMethod(method.Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 			object target = copy.IsStatic ? null : Activator.CreateInstance(type, true);
