@@ -126,7 +126,7 @@ namespace Tests.Game
 			Assert.True(board.IsGameOver);
 			Assert.Equal(121, board.CurrentScores[board.GetWinner()]);
 			Assert.True(board.CurrentScores[1 - board.GetWinner()] < 121);
-			Assert.Equal(board.MoveCounter, movesBefore + posted);
+			Assert.Equal(movesBefore + posted, board.MoveCounter);
 			Assert.NotNull(board.Statistics);
 			Assert.False(AppManager.InProgressSavedGame);
 			return board;
