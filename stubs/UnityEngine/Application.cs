@@ -9,14 +9,12 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		WebGLPlayer = 17
+		OSXEditor,
+		OSXPlayer,
+		WindowsPlayer,
+		IPhonePlayer,
+		Android,
+		WebGLPlayer
 	}
 
 	public enum LogType
@@ -28,25 +26,10 @@ namespace UnityEngine
 		Exception
 	}
 
-	public enum NetworkReachability
-	{
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork
-	}
-
-	[Flags]
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
+		None,
+		HideAndDontSave
 	}
 
 	public static class Application
