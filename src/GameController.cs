@@ -90,7 +90,7 @@ public class GameController : MonoBehaviour, GameContainerDelegate
 		}
 		else if (counting && !board.Configuration.CountCards)
 		{
-			MakeMove(board.CountCards(board.CurrentPlayer, false));
+			MakeMove(board.CountCards());
 		}
 		else if (counting)
 		{
