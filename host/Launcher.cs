@@ -10,6 +10,9 @@ public static class Launcher
 {
 	public const string TitleId = "C5B1";
 
+	// The sound ids that the game plays; the scene's sound config holds an entry for each.
+	static readonly string[] SoundIds = { "goldenCardMove", "purchaseWithCoins", "cardMove", "gameOverWin", "gameOverLose", "dealInitial", "cribMoveToPlayerSide", "cribMoveToPlayerHand", "cleanupCutCards" };
+
 	/// <summary>
 	/// The first scene's objects. Each is made inactive, given its scene values, then activated, so
 	/// that Awake sees the values as it does in the engine. StorageManager is not among them: it
@@ -45,7 +48,7 @@ public static class Launcher
 			m.androidApplicationID = "com.example.cardgame";
 		});
 		Add<PhotonManager>();
-		Add<SoundManager>(m => m.config = ScriptableObject.CreateInstance<SoundManagerConfig>());
+		Add<SoundManager>(m => m.config = SoundConfig());
 		Add<QualityManager>();
 		Add<CardFactory>();
 		Add<AppManager>();
@@ -63,6 +66,22 @@ public static class Launcher
 		{
 			Add<IntroAnimationController>();
 		}
+	}
+
+	/// <summary>
+	/// The scene's sound config asset: an entry for each sound id, each with one blank clip.
+	/// </summary>
+	static SoundManagerConfig SoundConfig()
+	{
+		SoundManagerConfig config = ScriptableObject.CreateInstance<SoundManagerConfig>();
+		foreach (string id in SoundIds)
+		{
+			config.AddSound();
+			SoundManagerEntry entry = config.soundConfiguration[config.soundConfiguration.Length - 1];
+			entry.identifier = id;
+			entry.clips[0].audioClip = new AudioClip();
+		}
+		return config;
 	}
 
 	static T Add<T>(Action<T> setUp = null) where T : MonoBehaviour

@@ -59,6 +59,12 @@ public class GoldenHandButton : MonoBehaviour
 			return;
 		}
 
+		// During play the swap replaces the whole hand, so it is offered only before the user's first card.
+		if (board.Stage == GameStage.PlayCards && board.HasPlayedCards(board.MyPlayerId))
+		{
+			return;
+		}
+
 		if (gameContainer == null || gameContainer.IsApplyingMove || !gameContainer.UserInputEnabled)
 		{
 			return;

@@ -9,7 +9,7 @@ namespace Tests.Game
 	{
 		// A round dealt by the computer (seat 1) from fixed six-card hands; each player discards
 		// the last two, and the starter is cut. The user then leads.
-		static GameBoard Round(GameBoard board, string userCards, string computerCards, string starter)
+		internal static GameBoard Round(GameBoard board, string userCards, string computerCards, string starter)
 		{
 			board.UpdateStage(GameStage.CardDeal);
 			board.CribPlayer = 1;
@@ -31,7 +31,7 @@ namespace Tests.Game
 
 		// Plays "card:points" steps in turn order (a card not in the current player's hand
 		// throws); "go" and "end" are the board's own end-of-play moves.
-		static void Peg(GameBoard board, string steps)
+		internal static void Peg(GameBoard board, string steps)
 		{
 			foreach (string step in steps.Split(' '))
 			{
@@ -177,6 +177,11 @@ namespace Tests.Game
 				Peg(board, "4C 5S");
 				Assert.Equal(new PlayingCard("6D"), ((CardMove)board.Hint.Move).Card);
 				Assert.Equal("Earn 2 Points for reaching 15", board.Hint.Reason);
+				// On 7 and 6 the 8 makes a run of three; a second 7 makes none.
+				board = Round(Classic(1), "7H,7C,8D,KS,AH,AD", "6S,9C,10D,JD,AC,AS", "3C");
+				Peg(board, "7H 6S");
+				Assert.Equal(new PlayingCard("8D"), ((CardMove)board.Hint.Move).Card);
+				Assert.Equal("Series of 3", board.Hint.Reason);
 				board = Round(Classic(2), "4C,6D,9C,10S,AH,AD", "5S,7C,8H,JD,AC,AS", "2C");
 				Peg(board, "4C 5S");
 				Assert.Null(board.Hint);

@@ -32,15 +32,11 @@ namespace Tests.Sound
 				Assert.Equal(volume, AudioListener.volume);
 			}
 
-			// A sound whose entry has a clip is played on an object of its own, which goes when the clip ends.
+			// A sound of the scene's config is played with its clip on an object of its own, which goes when the clip ends.
 			SoundManagerConfig config = GameObject.Find("SoundManager").GetComponent<SoundManager>().config;
-			config.AddSound();
-			config.soundConfiguration[0].identifier = "deal";
-			AudioClip clip = new AudioClip();
-			config.soundConfiguration[0].clips[0].audioClip = clip;
-			SoundManager.PlaySound("deal");
+			SoundManager.PlaySound("dealInitial");
 			AudioSource source = Assert.Single(Object.FindObjectsOfType<AudioSource>());
-			Assert.Same(clip, source.clip);
+			Assert.Same(System.Array.Find(config.soundConfiguration, e => e.identifier == "dealInitial").clips[0].audioClip, source.clip);
 			Assert.True(source.isPlaying);
 			TestGame.RunUntil(() => Object.FindObjectsOfType<AudioSource>().Length == 0);
 

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Cribbage;
 using PlayFab;
 using PlayFab.ClientModels;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Store
@@ -45,6 +48,70 @@ namespace Tests.Store
 			PurchaseManager.Purchase(itemId, quantity, "MainMenu", "GameMode", r => { result = r; done = true; });
 			TestGame.RunUntil(() => done);
 			return result;
+		}
+
+		// Sets a field as the engine's inspector does.
+		static void Inspect(object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		// The golden hand quick store as its prefab holds it: a card template (a button with its three
+		// labels, kept out of the scene) and the container that the store's cards go in.
+		static GoldenHandQuickStore QuickStore()
+		{
+			GameObject templates = new GameObject("Templates");
+			templates.SetActive(false);
+			GameObject card = new GameObject("PurchaseCard", typeof(RectTransform), typeof(Button));
+			card.transform.SetParent(templates.transform);
+			GoldenHandPurchaseButton purchaseButton = card.AddComponent<GoldenHandPurchaseButton>();
+			foreach (string label in new[] { "titleLabel", "descriptionLabel", "costLabel" })
+			{
+				GameObject text = new GameObject(label, typeof(RectTransform), typeof(Text));
+				text.transform.SetParent(card.transform);
+				Inspect(purchaseButton, label, text.GetComponent<Text>());
+			}
+
+			GameObject go = new GameObject("GoldenHandQuickStore", typeof(Canvas));
+			go.SetActive(false);
+			GoldenHandQuickStore store = go.AddComponent<GoldenHandQuickStore>();
+			GameObject container = new GameObject("Container", typeof(RectTransform), typeof(VerticalFlowLayout));
+			container.transform.SetParent(go.transform);
+			Inspect(store, "container", container.GetComponent<RectTransform>());
+			Inspect(store, "storeIdentifier", "GoldenHandStore");
+			Inspect(store, "purchaseCardPrefab", card.GetComponent<RectTransform>());
+			go.SetActive(true);
+			return store;
+		}
+
+		// The game scene's container as the HUD's golden hand button sees it: input is on, and the
+		// move it is handed is kept.
+		class HudContainer : GameContainer, GameContainerDelegate
+		{
+			public Move made;
+
+			void Awake()
+			{
+				myDelegate = this;
+			}
+
+			public override bool UserInputEnabled
+			{
+				get { return true; }
+			}
+
+			public void GameContainerMakeMove(Move move)
+			{
+				made = move;
+			}
+
+			public void GameContainerRoundSummaryFinished()
+			{
+			}
+
+			public void GameContainerExitGame()
+			{
+			}
 		}
 
 		static MainMenuCard MenuCard(GameMode gameMode)
@@ -119,17 +186,19 @@ namespace Tests.Store
 			Fresh.Run(() =>
 			{
 				SignIn();
-				PlayfabStore store = null;
-				PlayFabManager.GetStore("GoldenHandStore", s => store = s);
-				TestGame.RunUntil(() => store != null);
-				StoreItem hand = store.items.Find(i => i.ItemId == "golden.hand");
-				for (int i = 0; i < 2; i++)
+				// Bought one at a time in the quick store, which each purchase closes.
+				for (int i = 1; i <= 3; i++)
 				{
-					ItemInstance[] bought = null;
-					PlayFabManager.PurchaseItem(hand.ItemId, (int)hand.VirtualCurrencyPrices["CN"], (items, e) => bought = items);
-					TestGame.RunUntil(() => bought != null);
+					GoldenHandQuickStore store = QuickStore();
+					GoldenHandPurchaseButton card = null;
+					TestGame.RunUntil(() => (card = Array.Find(store.GetComponentsInChildren<GoldenHandPurchaseButton>(), b => b.storeItem.ItemId == "golden.hand")) != null
+						&& card.GetComponentInChildren<Text>().text == "Golden Hand");
+					card.GetComponent<Button>().onClick.Invoke();
+					TestGame.RunUntil(() => !store);
+					Assert.Equal(i, GoldenHandManager.handsAvailable);
 				}
-				Assert.Equal(2, GoldenHandManager.handsAvailable);
+				TestGame.RunUntil(() => CurrencyManager.CurrentBalance == 0);
+				Assert.DoesNotContain(TestGame.Errors, e => e.Contains("not found"));
 
 				// A game at the player's discard.
 				GameBoard board = GameBoard.BoardWithConfiguration(new GameConfiguration(GameMode.Classic));
@@ -154,7 +223,7 @@ namespace Tests.Store
 				});
 				TestGame.RunUntil(() => error != "pending");
 				Assert.Null(error);
-				Assert.Equal(1, GoldenHandManager.handsAvailable);
+				Assert.Equal(2, GoldenHandManager.handsAvailable);
 
 				Assert.True(board.IsPlayerHandGolden);
 				CardLibrary.CardCollection dealt = board.GetHand(board.MyPlayerId);
@@ -162,6 +231,24 @@ namespace Tests.Store
 				Assert.All(dealt, card => Assert.True(card.isGolden));
 				Assert.True(CountingUtilities.CountHand(null, dealt, board.GoldenHandTopCard, false) > 15);
 				Assert.Same(board.GoldenHandTopCard, board.GetCutDeckMove().Card);
+
+				// In play, the HUD's button swaps the cards still in hand, but only before the user's first card.
+				board = Tests.Game.RulesTests.Round(GameBoard.BoardWithConfiguration(new GameConfiguration(GameMode.Classic)), "4C,6D,9C,10S,AH,AD", "5S,7C,8H,JD,AC,AS", "2C");
+				AppController.StartGame(board);
+				TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "GameClassic");
+				HudContainer container = new GameObject("Game").AddComponent<HudContainer>();
+				GameObject go = new GameObject("GoldenHandButton", typeof(Button));
+				GoldenHandButton button = go.AddComponent<GoldenHandButton>();
+				button.gameContainer = container;
+				button.HandleClick();
+				TestGame.RunUntil(() => container.made != null);
+				Assert.Equal(4, ((GoldenHandPlayMove)container.made).newHand.Count);
+				Assert.Equal(1, GoldenHandManager.handsAvailable);
+				container.made = null;
+				Tests.Game.RulesTests.Peg(board, "4C 5S");
+				button.HandleClick();
+				EngineHost.RunUntil(() => false, 30);
+				Assert.Null(container.made);
 
 				ReloadInventory();
 				Assert.Equal(1, GoldenHandManager.handsAvailable);
