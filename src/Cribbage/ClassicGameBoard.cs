@@ -132,10 +132,10 @@ namespace Cribbage
             int rank = cards[0].Rank;
             for (int i = 1; i < cards.Count; i++)
             {
-                // Every card must be exactly one rank above the lowest, which holds only when
-                // there are no gaps or repeats among ranks. Example: 4,5,6 passes; 4,6,7 and 4,4,5
-                // fail.
-                if (cards[i].Rank != rank + 1)
+                // Each card must be exactly one rank above the one before it, which holds only
+                // when there are no gaps or repeats among ranks. Example: 4,5,6 passes; 4,6,7 and
+                // 4,4,5 fail.
+                if (cards[i].Rank != rank + i)
                 {
                     series = false;
                 }
