@@ -222,8 +222,8 @@ public class PlayFabManager : MonoBehaviour {
 		if( PlayFabDataStore.statistics.ContainsKey( key ) ) {
 			value = PlayFabDataStore.statistics[key];
 		}
-		if( PlayFabDataStore.statisticsQueue.ContainsKey( key ) ) {
-			value = PlayFabDataStore.statisticsQueue[key];
+		if( PlayFabDataStore.highScoreQueue.ContainsKey( key ) ) {
+			value = PlayFabDataStore.highScoreQueue[key];
 		}
 		return value;
 	}
@@ -1338,6 +1338,14 @@ public class PlayFabManager : MonoBehaviour {
 				parameters["sessions"] = sessions;
 			}
 
+			if( PlayFabDataStore.statisticsQueue.Count > 0 ) {
+				parameters["statistics"] = PlayFabDataStore.statisticsQueue;
+			}
+
+			if( PlayFabDataStore.highScoreQueue.Count > 0 ) {
+				parameters["highScores"] = PlayFabDataStore.highScoreQueue;
+			}
+
 			if( parameters.Count > 0 ) {
 				var done = false;
 				ExecuteCloudScript( "onSyncClient", parameters, result => {
@@ -1361,6 +1369,11 @@ public class PlayFabManager : MonoBehaviour {
 							UpdateSessions( jsonResult.sessions );
 						}
 						if( jsonResult.Statistics != null ) {
+							// The server's statistics now hold the queued ones.
+							PlayFabDataStore.statisticsQueue.Clear();
+							PlayFabDataStore.highScoreQueue.Clear();
+							PlayFabDataStore.MarkDirty( PlayFabDataStore.statisticsQueue );
+							PlayFabDataStore.MarkDirty( PlayFabDataStore.highScoreQueue );
 							UpdateStatistics( jsonResult.Statistics );
 						}
 					}

@@ -871,12 +871,14 @@ namespace PlayFab
 			}
 		}
 
+		// Statistics come as a list of key and value pairs (the migration) or as one object (the sync).
 		static void AddStatistics(Player player, JToken statistics, bool highScore)
 		{
 			foreach (var statistic in statistics)
 			{
-				var key = (string)statistic["key"];
-				int value = (int)statistic["value"], stored;
+				var pair = statistic as JProperty;
+				var key = pair != null ? pair.Name : (string)statistic["key"];
+				int value = (int)(pair != null ? pair.Value : statistic["value"]), stored;
 				player.Statistics.TryGetValue(key, out stored);
 				player.Statistics[key] = highScore ? Math.Max(stored, value) : stored + value;
 			}
@@ -971,7 +973,7 @@ namespace PlayFab
 			};
 		}
 
-		// Answers only the sections the client sent, plus the statistics.
+		// Answers only the sections the client sent, plus the statistics with the queued ones added.
 		static object OnSyncClient(Player player, JObject parameters)
 		{
 			var answer = new Dictionary<string, object>();
@@ -1013,6 +1015,14 @@ namespace PlayFab
 					firstSession = Date(player.ReadOnlyData["firstSession"]),
 					lastSession = Date(player.ReadOnlyData["lastSession"])
 				};
+			}
+			if (parameters["statistics"] != null)
+			{
+				AddStatistics(player, parameters["statistics"], false);
+			}
+			if (parameters["highScores"] != null)
+			{
+				AddStatistics(player, parameters["highScores"], true);
 			}
 			answer["Statistics"] = player.Statistics;
 			return answer;

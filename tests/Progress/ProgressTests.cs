@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using Cribbage;
+using Newtonsoft.Json.Linq;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -54,14 +56,31 @@ namespace Tests.Progress
 			Assert.Equal(15, LevelManager.awardedXP);
 		});
 
-		[Fact]
-		public void GameStatisticsAreKeptUnderTheirKeys() => Fresh.Run(() =>
+		static void AssertClassicCoalStatistics()
 		{
-			Boot();
-			FinishedGame(GameMode.Classic, 0, 121, 100);
 			Assert.Equal(1, StatisticsManager.GetStatistic("Classic-Coal-Victory"));
 			Assert.Equal(1, StatisticsManager.GetStatistic("Classic-Coal-GameCount"));
 			Assert.Equal(1, StatisticsManager.CompletedGameCount);
+			Assert.Equal(12, PlayFabManager.GetHighScoreStatistic("Classic-Coal-BestHand"));
+		}
+
+		// The best hand keeps the higher count; a sync hands the statistics on to the game server, once.
+		[Fact]
+		public void GameStatisticsAreKeptUnderTheirKeysAndSynced() => Fresh.Run(() =>
+		{
+			Boot();
+			FinishedGame(GameMode.Classic, 0, 121, 100);
+			StatisticsManager.RecordHandCount(GameMode.Classic, 0, 12);
+			StatisticsManager.RecordHandCount(GameMode.Classic, 0, 8);
+			AssertClassicCoalStatistics();
+
+			bool synced = false;
+			PlayFabManager.Sync(() => synced = true);
+			TestGame.RunUntil(() => synced);
+			AssertClassicCoalStatistics();
+			JToken server = JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.DataPath, "PlayFabServer.json")))["Players"][0]["Statistics"];
+			Assert.Equal(1, (int)server["Classic-Coal-Victory"]);
+			Assert.Equal(12, (int)server["Classic-Coal-BestHand"]);
 		});
 
 		[Fact]
