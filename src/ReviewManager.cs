@@ -144,6 +144,8 @@ public class ReviewManager : MonoBehaviour
 
     static bool ShouldShowReview { get {
             if (!IsEnabled) return false;
+            // Only after a trigger since the last prompt.
+            if (!ShowOnNextOpportunity) return false;
             // Shows at most one prompt per player level.
             if (LastLevelDisplayed == LevelManager.level) return false;
             if (hasReviewed) return false;

@@ -32,19 +32,23 @@ namespace Tests.Contact
 				Assert.Equal(PlayFabManager.PlayFabId, (string)diagnostics["playFabId"]);
 				Assert.Equal(0f, Time.timeScale);
 
-				// The review prompt waits for level 4, fewer than four declines and a level not prompted at before.
+				// The review prompt waits for level 4, fewer than four declines, a level not prompted at
+				// before and a trigger since the last prompt (a watched ad: a level-up is one only at
+				// random, so levels are set here).
 				Assert.False(ReviewManager.ShowReview());
-				for (int i = 0; i < 3; i++)
-					LevelManager.IncrementLevel();
+				PlayFabManager.UpdateExperience(4, 0);
+				NotificationManager.PostNotification("FreeStoreAdWatched");
 				ReviewManager.DeclinedCount = 4;
 				Assert.False(ReviewManager.ShowReview());
 				ReviewManager.DeclinedCount = 0;
 				ReviewManager.LastLevelDisplayed = 4;
 				Assert.False(ReviewManager.ShowReview());
-				LevelManager.IncrementLevel();
+				PlayFabManager.UpdateExperience(5, 0);
 				// The prompt's prefab is an engine asset that is not shipped, so showing it stops there.
 				Assert.Throws<ArgumentException>(() => ReviewManager.ShowReview());
 				Assert.Equal(5, ReviewManager.LastLevelDisplayed);
+				PlayFabManager.UpdateExperience(6, 0);
+				Assert.False(ReviewManager.ShowReview());
 			});
 		}
 	}
