@@ -697,7 +697,8 @@ public class FacebookManager : DebuggableMonoBehavior
 
     private void RequestPermissions(List<string> permissions, Action<FacebookSigninResult> handler)
     {
-        if (!HasPermissions(permissions))
+        // HasPermissions reads loggedInUser, so with nobody signed in the login is asked for first.
+        if (!IsSignedIn || !HasPermissions(permissions))
         {
             StartLoginToFacebook(permissions, delegate (FacebookSigninResult result)
             {
@@ -735,7 +736,7 @@ public class FacebookManager : DebuggableMonoBehavior
         // already granted.
         sharedManager.RequestPermission("publish_actions", delegate (FacebookSigninResult result)
         {
-            if (result.IsError)
+            if (!result.IsSuccess)
             {
                 handler(false);
                 return;

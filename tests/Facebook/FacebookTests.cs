@@ -36,6 +36,12 @@ namespace Tests.Facebook
 				Assert.Equal(FacebookManager.ManagerState.Initialized, FacebookManager.State);
 				Assert.True(Logged("Health_FB_Login_Attempt", "Cancelled"));
 
+				// A share with nobody signed in asks for the login; when that is cancelled the share's handler gets false.
+				bool? shared = null;
+				FacebookManager.ShareScreenShot("Test", new Texture2D(4, 4), success => shared = success);
+				TestGame.RunUntil(() => shared != null);
+				Assert.False(shared.Value);
+
 				// The invalid-token dialog stays open when its retry is cancelled.
 				ResetDialog dialog = new GameObject("ResetDialog").AddComponent<ResetDialog>();
 				dialog.TryAgain();
