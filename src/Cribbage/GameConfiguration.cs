@@ -242,18 +242,17 @@ namespace Cribbage
         }
 
         /// <summary>
-        /// The new dictionary is stored before it is filled; this relies on StorageManager keeping
-        /// the same instance so the later write lands in storage.
+        /// The dictionary is stored once it is filled, since StorageManager writes it at once.
         /// </summary>
         public void SaveDefaults(){
             Dictionary<string, object> defaults = StorageManager.LocalValue("StoredConfigDefaults") as Dictionary<string, object>;
             if(defaults == null){
                 defaults = new Dictionary<string, object>();
-                StorageManager.SetLocalValue("StoredConfigDefaults", defaults);
             }
 
             // Overwrites any earlier defaults for this mode; other modes' entries are untouched.
             defaults[gameMode.ToString()] = DefaultsForSave();
+            StorageManager.SetLocalValue("StoredConfigDefaults", defaults);
         }
 
         Dictionary<string, object> DefaultsForSave(){

@@ -1,3 +1,4 @@
+using Cribbage;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -41,6 +42,16 @@ namespace Tests.Start
 			Assert.Equal(cachedCoins + 25, PlayFabManager.CoinBalance);
 			Assert.Equal(2, PlayFabManager.ExperienceLevel);
 			Assert.Empty(TestGame.Errors.FindAll(e => e.Contains("logging in") || e.Contains("onClientLogin")));
+
+			// Classic is started at difficulty 1, then 2, through the configuration dialog; the next
+			// launch offers the last choice.
+			for (int difficulty = 1; difficulty <= 2; difficulty++)
+			{
+				GameConfiguration classic = GameConfiguration.DefaultForGameType(GameMode.Classic);
+				classic.Difficulty = difficulty;
+				ConfigurationDialog.Show(classic, true, configuration => { });
+			}
+			EngineHost.Shutdown();
 		}
 
 		[Fact]
@@ -49,6 +60,7 @@ namespace Tests.Start
 			string folder = Fresh.NewDataFolder();
 			Fresh.Run(folder, FirstLaunch);
 			Fresh.Run(folder, ReturningLaunch);
+			Fresh.Run(folder, () => Assert.Equal(2, GameConfiguration.DefaultForGameType(GameMode.Classic).Difficulty));
 		}
 
 		// Without a network the first launch waits: no intro, no account, until the network returns.
