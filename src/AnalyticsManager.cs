@@ -85,7 +85,7 @@ public class AnalyticsManager : MonoBehaviour
 		if(SystemInfoManager.IsRuntimeIOS)
 			name = "Launch_iOS";
 		else if(SystemInfoManager.IsRunTimeGooglePlay)
-			name = "Launch_iOS";
+			name = "Launch_GooglePlay";
 		else if(SystemInfoManager.IsRuntimeAmazon)
 			name = "Launch_Amazon";
 		else if(SystemInfoManager.IsFacebook)

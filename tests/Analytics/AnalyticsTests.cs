@@ -18,6 +18,7 @@ namespace Tests.Analytics
 				TestGame.Boot();
 				TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && StandInLog.LoggedEvents.Exists(e => e.Name == "App_Launch"));
 				Assert.Contains("trackAppLaunch", AppsFlyerStandIn.Calls);
+				Assert.Contains(StandInLog.LoggedEvents, e => e.Name == "Launch_GooglePlay");
 				Assert.Equal("Online", StandInLog.LoggedEvents.Find(e => e.Name == "App_Launch").Parameters["Connectivity"]);
 
 				// A level gained is told to Facebook, AppsFlyer and the game server.
