@@ -450,7 +450,7 @@ public class PlayFabManager : MonoBehaviour {
 		else {
 			GetDefaultCatalog( (CatalogItem[] items) => {
 				CatalogItem result = null;
-				for( int i = 0; i < items.Length; i++ ) {
+				for( int i = 0; items != null && i < items.Length; i++ ) {
 					var item = items[i];
 					if( item.ItemId == itemId ) {
 						if( item.VirtualCurrencyPrices.ContainsKey( "RM" ) ) {
@@ -467,7 +467,7 @@ public class PlayFabManager : MonoBehaviour {
 	public static void GetRealMoneyCatalogItems( Action<CatalogItem[]> handler ) {
 		GetDefaultCatalog( (CatalogItem[] items) => {
 			var catalogItems = new List<CatalogItem>();
-			for( int i = 0; i < items.Length; i++ ) {
+			for( int i = 0; items != null && i < items.Length; i++ ) {
 				var item = items[i];
 				if( item.VirtualCurrencyPrices.ContainsKey( "RM" ) ) {
 					catalogItems.Add( item );
@@ -480,7 +480,7 @@ public class PlayFabManager : MonoBehaviour {
 	public static void GetRealMoneyCatalogItemIds( Action<string[]> handler ) {
 		GetDefaultCatalog( (CatalogItem[] items) => {
 			var realMoneyItems = new List<string>();
-			for( int i = 0; i < items.Length; i++ ) {
+			for( int i = 0; items != null && i < items.Length; i++ ) {
 				var item = items[i];
 				if( item.VirtualCurrencyPrices.ContainsKey( "RM" ) ) {
 					realMoneyItems.Add( item.ItemId );
@@ -724,6 +724,9 @@ public class PlayFabManager : MonoBehaviour {
 				}
 				else {
 					Debug.LogError( "LinkFacebookAccount: " + error.ErrorMessage );
+					if( handler != null ) {
+						handler( PlayFabSigninResult.ResultWithError( error ) );
+					}
 				}
 			}
 			else {
@@ -1908,6 +1911,9 @@ public class PlayFabManager : MonoBehaviour {
 		PlayFabClientAPI.ExecuteCloudScript( request,
 			result => handler( result ),
 			error => {
+				var result = new ExecuteCloudScriptResult();
+				result.Error = new ScriptExecutionError { Error = "CloudScriptHTTPRequestError", Message = error.ErrorMessage };
+				handler( result );
 			}
 		);
 	}
@@ -1931,6 +1937,9 @@ public class PlayFabManager : MonoBehaviour {
 				handler( result );
 			},
 			error => {
+				var result = new ExecuteCloudScriptResult();
+				result.Error = new ScriptExecutionError { Error = "CloudScriptHTTPRequestError", Message = error.ErrorMessage };
+				handler( result );
 			} , null
 		);
 	}

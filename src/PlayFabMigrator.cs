@@ -186,8 +186,8 @@ public class PlayFabMigrator {
 		var sessions = new List<object>();
 		var statisticsObject = StorageManager.SessionsObject;
 		var pendingEvents = StorageManager.PendingAppEvents;
-		// Throws if SessionsObject is null, which IsMigrationRequired allows.
-		if ( statisticsObject.ContainsKey( "count" ) ) {
+		// SessionsObject is null when the stored sessions entry is null, which IsMigrationRequired allows.
+		if ( statisticsObject != null && statisticsObject.ContainsKey( "count" ) ) {
 			int count = Convert.ToInt32( statisticsObject["count"] );
 			if ( count > 0 ) {
 				sessions.Add( new Dictionary<string, object>() {

@@ -205,7 +205,7 @@ namespace Tests.Progress
 		});
 
 		[Fact]
-		public void CoinRewardCollectedSignedOutIsPaidOnceSignedIn() => Fresh.Run(() =>
+		public void CoinRewardCollectedSignedOutOrOfflineIsPaidLater() => Fresh.Run(() =>
 		{
 			TestGame.Boot();
 			new CoinReward(10).Collect();
@@ -216,6 +216,28 @@ namespace Tests.Progress
 			TestGame.RunUntil(() => synced);
 			PlayFabManager.SyncCurrency();
 			TestGame.RunUntil(() => CurrencyManager.CurrentBalance == 160);
+
+			// Collected while the game server cannot be reached: queued, and paid by the next sync.
+			com.wildcard.core.SystemInfo.ReachabilityOverride = "NotReachable";
+			new CoinReward(10).Collect();
+			EngineHost.RunUntil(() => false, 10);
+			com.wildcard.core.SystemInfo.ReachabilityOverride = "ReachableViaWiFi";
+			synced = false;
+			PlayFabManager.Sync(() => synced = true);
+			TestGame.RunUntil(() => synced);
+			PlayFabManager.SyncCurrency();
+			TestGame.RunUntil(() => CurrencyManager.CurrentBalance == 170);
+		});
+
+		// An older version's data: a level and a null sessions entry; the login moves the level to the game server.
+		[Fact]
+		public void LegacyDataIsMigratedAtLogin() => Fresh.Run(() =>
+		{
+			PlayerPrefs.SetString("localAppState", "{\"sessions\":null}");
+			PlayerPrefs.SetString("localSettings", "{\"lmLevel\":3}");
+			TestGame.Boot();
+			TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && PlayFabManager.ExperienceLevel == 3);
+			Assert.False(PlayFabMigrator.IsMigrationRequired);
 		});
 
 		[Fact]

@@ -98,12 +98,33 @@ namespace Tests.Start
 			Assert.Equal("Loading", Scene);
 		}
 
+		// The network drops while a new account's data is on its way: the refusal is logged, the
+		// login completes, and the store's catalog, refused too, is read as empty.
+		static void UserDataRefused()
+		{
+			Application.logMessageReceived += (message, stackTrace, type) =>
+			{
+				if (message == "PlayFabManager: (new account)")
+				{
+					Device.ReachabilityOverride = "NotReachable";
+				}
+			};
+			bool loggedIn = false;
+			TestGame.Boot();
+			NotificationManager.AddObserver(PlayFabManager.LoginNotification, n => loggedIn = true);
+			TestGame.RunUntil(() => loggedIn);
+			EngineHost.RunUntil(() => false, 10);
+			Assert.Contains(TestGame.Errors, e => e.StartsWith("Error executing onClientLogin"));
+			Assert.DoesNotContain(TestGame.Errors, e => e.StartsWith("NullReferenceException"));
+		}
+
 		[Fact]
 		public void WithoutNetworkTheStartWaitsAndRetries()
 		{
 			string folder = Fresh.NewDataFolder();
 			Fresh.Run(folder, OfflineFirstLaunch);
 			Fresh.Run(folder, LoginRefusedThenRetried);
+			Fresh.Run(UserDataRefused);
 		}
 	}
 }
