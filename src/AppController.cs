@@ -313,9 +313,7 @@ public class AppController : MonoBehaviour
 		bool cancelled 	= false;
 
 		FacebookManager.ShowLoginUI( loginResult => {
-			// loginResult is dereferenced on the next line, so the null check passed here is
-			// always false when the call succeeds.
-			AnalyticsManager.LogCompletedRegistration(source, loginResult == null);
+			AnalyticsManager.LogCompletedRegistration(source, loginResult.IsSuccess);
 
 			if (loginResult.IsSuccess)
 			{

@@ -304,8 +304,11 @@ public class FacebookManager : DebuggableMonoBehavior
 
                 loggedInUserProfileImage = image;
                 // The downloaded texture is written to the disk cache so later sessions build the
-                // sprite directly.
-                CacheManager.setTextureNamed(image.texture, cacheKey, "facebook");
+                // sprite directly; a Graph error gives no sprite and nothing to cache.
+                if (image != null)
+                {
+                    CacheManager.setTextureNamed(image.texture, cacheKey, "facebook");
+                }
             });
         }
         else
@@ -445,7 +448,8 @@ public class FacebookManager : DebuggableMonoBehavior
     }
 
     /// <summary>
-    /// Handlers queued behind another sign-in receive null rather than that sign-in's result.
+    /// Handlers queued behind another sign-in receive success when it got through, else a cancel,
+    /// since that sign-in's own result is not kept.
     /// </summary>
     private IEnumerator WaitForSigninToComplete(Action<FacebookSigninResult> handler)
     {
@@ -454,7 +458,7 @@ public class FacebookManager : DebuggableMonoBehavior
             yield return null;
         }
         Info("Signin complete");
-        handler(null);
+        handler(currentState == ManagerState.Initialized ? FacebookSigninResult.ResultWithCancelled() : FacebookSigninResult.ResultWithSuccess());
     }
 
     #endregion

@@ -42,6 +42,21 @@ namespace Tests.Facebook
 				TestGame.RunUntil(() => shared != null);
 				Assert.False(shared.Value);
 
+				// A share asked for while a login is on its way waits for it; that login is cancelled, so the share gets false.
+				bool? loginCancelled = null;
+				shared = null;
+				FacebookManager.ShowLoginUI(result => loginCancelled = result.IsCancelled);
+				FacebookManager.ShareScreenShot("Test", new Texture2D(4, 4), success => shared = success);
+				TestGame.RunUntil(() => shared != null);
+				Assert.True(loginCancelled);
+				Assert.False(shared.Value);
+
+				// Linking Facebook to the game server account is refused without a token, and the caller hears of it.
+				PlayFabSigninResult linked = null;
+				PlayFabManager.ConnectToFacebook(result => linked = result);
+				TestGame.RunUntil(() => linked != null);
+				Assert.True(linked.IsError);
+
 				// The invalid-token dialog stays open when its retry is cancelled.
 				ResetDialog dialog = new GameObject("ResetDialog").AddComponent<ResetDialog>();
 				dialog.TryAgain();
