@@ -77,6 +77,7 @@ public class PhotonManager : Photon.PunBehaviour {
 		// different game version strings apart, so every build that should meet must pass "1".
 		if (sharedManager.currentState == State.Initialized) {
 			PhotonNetwork.ConnectUsingSettings("1");
+			sharedManager.currentState = State.Connecting;
 		}
 	}
 
@@ -90,6 +91,7 @@ public class PhotonManager : Photon.PunBehaviour {
 	#region Photon overrides
 	public override void OnConnectedToPhoton() {
 		Debug.Log("PhotonManager: OnConnectedToPhoton");
+		currentState = State.Connected;
 		// Lets other objects react once the Photon connection is up.
 		NotificationManager.PostNotification (ConnectedToPhotonNotification);
 	}
@@ -110,6 +112,7 @@ public class PhotonManager : Photon.PunBehaviour {
 	public override void OnDisconnectedFromPhoton()
 	{
 		Debug.LogWarning("PhotonManager: OnDisconnectedFromPhoton() was called by PUN");
+		currentState = State.Initialized;
 	}
 
 	/// <summary>Called on Master and Client. Override this method to get a result when you call PhotonNetwork.JoinLobby().</summary>

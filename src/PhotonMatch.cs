@@ -260,6 +260,11 @@ public class PhotonMatch : Photon.PunBehaviour {
 	}
 
 	public void Disconnect() {
+		PhotonNetwork.OnEventCall -= OnEvent;
+	}
+
+	void OnDestroy() {
+		PhotonNetwork.OnEventCall -= OnEvent;
 	}
 }
 
