@@ -182,6 +182,8 @@ public abstract class ActiveChallenge
 	{
 		if (state == ChallengeState.Charging)
 		{
+			// Read before Start leaves the Charging state, after which the time left reads zero.
+			var timeSkipped = chargeTimeRemaining;
 			AnalyticsManager.Log_Tutorial_InstantComplete();
 			// Available is set before Start, which moves the challenge straight on to Started.
 			SetState(ChallengeState.Available);
@@ -194,9 +196,7 @@ public abstract class ActiveChallenge
 			}
 			else
 			{
-				// Start has already left the Charging state, so the remaining time logged here is
-				// zero.
-				AnalyticsManager.Log_Challenges_Recharge_Complete("coins", chargeTimeRemaining);
+				AnalyticsManager.Log_Challenges_Recharge_Complete("coins", timeSkipped);
 				NotificationManager.PostNotification(this, "ChallengePurchased");
 			}
 
@@ -265,8 +265,8 @@ public abstract class ActiveChallenge
 			//This Perk makes it so that in the last 30 min, the user can earn challenges for free
 			if (PerkManager.ActivePerkWithId("perk.timersUnder30Free") != null)
 			{
-				// Free only at 29 minutes or under, so 29.5 minutes left still costs coins.
-				if (chargeTimeRemaining.TotalMinutes <= 29)
+				// Free under 30 minutes, so 29.5 minutes left costs nothing.
+				if (chargeTimeRemaining.TotalMinutes < 30)
 				{
 					return 0;
 				}

@@ -48,6 +48,8 @@ public class Challenge
 				title = title,
 				type = type,
 				chargeTime = chargeTime,
+				countDownDisabled = countDownDisabled,
+				isFreeCharge = isFreeCharge,
 				gameMode = gameMode,
 				parameters = new Dictionary<string,string>(this.parameters)
 			};

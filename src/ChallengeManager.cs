@@ -113,8 +113,8 @@ public class ChallengeManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An in-progress challenge whose id is no longer in the definitions or the registry gets a
-	/// replacement marked Available.
+	/// An in-progress challenge whose id is no longer in the definitions or the registry is replaced
+	/// by one marked Available.
 	/// </summary>
 	void CheckForRemovedChallenges() {
 
@@ -141,6 +141,7 @@ public class ChallengeManager : MonoBehaviour {
 			var challenge = FirstAvailableChallenge();
 			var activeChallenge = ActivateChallenge(challenge);
 			activeChallenge.state = ChallengeState.Available;
+			activeChallenges.Remove(removedChallenges[i]);
 		}
 	}
 
@@ -439,7 +440,7 @@ public class ChallengeManager : MonoBehaviour {
 				challenge.title = challenge.title.Replace("{" + paramKey + "}", val);
 
 				// remember these values for this challenge if we up the ante
-				conjunctionKey = paramKey;
+				conjunctionKey = conjunctionKey == null ? paramKey : conjunctionKey + "=" + conjunctionValue + ":" + paramKey;
 				conjunctionValue = val;
 
 			}
@@ -450,8 +451,8 @@ public class ChallengeManager : MonoBehaviour {
 		challenge.originalId = challenge.id;
 
 		if (conjunctionKey != null) {
-			// Only the last randomized parameter goes into the new id, for example
-			// "win:minPoints=20".
+			// Every randomized parameter goes into the new id, for example
+			// "score:n=5:scoreAction=15".
 			challenge.id =  string.Format("{0}:{1}={2}", challenge.id, conjunctionKey, conjunctionValue);
 		}
 

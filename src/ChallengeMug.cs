@@ -32,9 +32,9 @@ public class ChallengeMug : ActiveChallenge
             if (gameNotification.gameBoard.Configuration.GameMode != challenge.gameMode)
                 return;
 
-            // In a single-game scope the count goes back to zero when a game ends, so every mug
-            // must come within one game.
-            if (gameNotification.gameBoard.IsGameOver && singleGameOnly) {
+            // In a single-game scope the count goes back to zero at the cut that starts a game, so
+            // every mug must come within one game, the one that ends it included.
+            if (gameNotification.move is Cribbage.CutMove && singleGameOnly) {
                 mugCount = 0;
                 SendUpdatedNotification();
             } else {

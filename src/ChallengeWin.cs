@@ -108,13 +108,14 @@ public class ChallengeWin : ActiveChallenge {
     }
 
     /// <summary>
-    /// This reads "maxDuration" and compares ElapsedTime, just as IsValidDuration does.
+    /// maxHands is compared with the hands dealt, board.CurrentRound; a game of exactly that many
+    /// hands still qualifies.
     /// </summary>
     bool IsValidHandCount(GameBoard board) {
         string temp = null;
-        if (challenge.parameters.TryGetValue("maxDuration", out temp)) {
-            int maxDuration = int.Parse(temp);
-            return board.ElapsedTime <= maxDuration;
+        if (challenge.parameters.TryGetValue("maxHands", out temp)) {
+            int maxHands = int.Parse(temp);
+            return board.CurrentRound <= maxHands;
         }
         return true;
     }

@@ -232,14 +232,14 @@ public class LeagueManager : MonoBehaviour
 	{
 		int numVal = (int)lt;
 		// Values below 10 give value minus one, e.g. 5 gives 4; values from 10 up give value minus
-		// 10, e.g. 12 gives 2.
+		// 9, e.g. 12 gives 3, the difficulty that DifficultyToLeagueType turns into 12.
 		if (numVal < 10)
 		{
 			return numVal-1;
 		}
 		else
 		{
-			return numVal - 10;
+			return numVal - 9;
 		}
 	}
 

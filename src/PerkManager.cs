@@ -11,7 +11,7 @@ using System.Runtime.Serialization.Formatters;
 public class PerkManager : MonoBehaviour
 {
     public const string PerkCreatedNotification = "perk:created";
-    public const string PerkUpdatedNotification = "perk:created";
+    public const string PerkUpdatedNotification = "perk:updated";
     public const string PerkExpiredNotification = "perk:expired";
     public const string PerkExpiryChangedNotification = "perk:expiryChanged";
 
@@ -25,6 +25,10 @@ public class PerkManager : MonoBehaviour
         }
 
         var ap = PerkManager.ActivePerkWithId(p.id);
+        if (ap == null)
+        {
+            return;
+        }
         ap.uses++;
         ap.coinsSpent += coinsSpent;
 
@@ -176,7 +180,10 @@ public class PerkManager : MonoBehaviour
 	private void Expire(Perk perk)
 	{
 		var activePerk = ActivePerkForPerk(perk);
-		this.Expire(activePerk);
+		if (activePerk != null)
+		{
+			this.Expire(activePerk);
+		}
 	}
 
 	static List<Perk> s_perks = null;

@@ -109,9 +109,9 @@ namespace Cribbage
 		private bool IsValidHandCount(GameBoard board) {
 
 			string value = null;
-			if (challenge.parameters.TryGetValue("maxDuration", out value)) {
+			if (challenge.parameters.TryGetValue("maxHands", out value)) {
 				int threshold = int.Parse(value);
-				return (board.ElapsedTime <= threshold);
+				return (board.CurrentRound <= threshold);
 			}
 			return true;
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cribbage;
@@ -122,7 +123,7 @@ namespace Tests.Progress
 			string action = challenge.parameters["scoreAction"];
 			int n = int.Parse(challenge.parameters["n"]);
 			Assert.InRange(n, 4, 6);
-			Assert.Equal("score:scoreAction=" + action, challenge.id);
+			Assert.Equal("score:n=" + n + ":scoreAction=" + action, challenge.id);
 			Assert.Equal("Score " + n + " " + action + "s", challenge.title);
 
 			ChallengeManager.ActivateGeneratedChallenge(challenge);
@@ -160,6 +161,8 @@ namespace Tests.Progress
 			perk.SetExpiryDate(TimeSpan.FromSeconds(-1));
 			EngineHost.Step();
 			Assert.Null(PerkManager.ActivePerkWithId("perk.offer.xp.double"));
+			PerkManager.UsePerk(perk.Perk, 0);
+			PerkManager.ForceExpire(perk.Perk);
 			Assert.Equal(100, FinishedGame(GameMode.Classic, 1, 121, 100).Statistics.totalXp);
 		});
 
@@ -245,6 +248,7 @@ namespace Tests.Progress
 			Assert.Equal(1, StatisticsManager.GetStatistic(GameMode.Muggins, 2, StatisticType.VictorySkunk));
 			Assert.Equal(1, StatisticsManager.GetStatistic(GameMode.Muggins, 2, StatisticType.VictoryDoubleSkunk));
 			Assert.Equal(1, StatisticsManager.GetStatistic("Muggins-Bronze-LossDoubleSkunk"));
+			Assert.Equal(1, StatisticsManager.GetStatistic(StatisticsManager.StatisticKey(GameMode.Muggins, LeagueType.Bronze, StatisticType.VictorySkunk)));
 			Assert.Equal(1 + 2 + 3, StatisticsManager.GetWinLossStatistic(GameMode.Muggins, 2, true));
 			Assert.Equal(4, StatisticsManager.GetCompletedGameCount(GameMode.Muggins));
 		});
@@ -284,13 +288,69 @@ namespace Tests.Progress
 
 			LeagueManager.LevelUp();
 			ActiveChallenge next = ChallengeManager.ActiveChallenges.Single();
-			Assert.StartsWith("points:target=", next.challengeId);
+			Assert.StartsWith("points:n=", next.challengeId);
 			Assert.Equal(ChallengeState.Charging, next.state);
 			int n = int.Parse(next.challenge.parameters["n"]);
 			Assert.True(n >= 30 && n <= 60 && n % 5 == 0, "n = " + n);
 			Assert.Equal(AppController.ChallengeRechargeCost, next.costToComplete);
 			Assert.Null(ChallengeManager.CreateRandomChallenge(next.challenge));
 		});
+
+		[Fact]
+		public void AChallengeFromATemplateKeepsItsChargeSettings() => Fresh.Run(() =>
+		{
+			Boot();
+			Challenge template = ChallengeManager.GetChallengeTemplates().First(t => t.id == "win");
+			template.countDownDisabled = true;
+			template.isFreeCharge = true;
+			ChallengeManager.ActivateGeneratedChallenge(ChallengeManager.CreateRandomChallenge(template));
+			ActiveChallenge active = ChallengeManager.ActiveChallenges.Last();
+			Assert.Equal(ChallengeState.Charging, active.state);
+			Assert.Equal(TimeSpan.FromSeconds(template.chargeTime), active.chargeTimeRemaining);
+			Assert.Equal(0, active.costToComplete);
+		});
+
+		[Fact]
+		public void AHandLimitCountsOnlyGamesPlayedWithinIt() => Fresh.Run(() =>
+		{
+			Boot();
+			foreach (string type in new[] { "WinGames", "FinishGames" })
+			{
+				Challenge challenge = new Challenge { id = "hands." + type, type = type, parameters = new Dictionary<string, string> { { "n", "1" }, { "maxHands", "6" } } };
+				challenge.isGenerated = true;
+				ChallengeManager.ActivateGeneratedChallenge(challenge);
+			}
+			ActiveChallenge[] limited = ChallengeManager.ActiveChallenges.Skip(1).ToArray();
+
+			GameBoard board = FinishedGame(GameMode.Classic, 1, 121, 100);
+			board.CurrentRound = 7;
+			GameNotificationMove.PostNotification(null, board);
+			Assert.All(limited, a => Assert.Equal(ChallengeState.Started, a.state));
+			board = FinishedGame(GameMode.Classic, 1, 121, 100);
+			board.CurrentRound = 6;
+			GameNotificationMove.PostNotification(null, board);
+			Assert.All(limited, a => Assert.Equal(ChallengeState.Completed, a.state));
+		});
+
+		[Fact]
+		public void AnActiveChallengeNoLongerDefinedIsReplacedAtLaunch()
+		{
+			string folder = Fresh.NewDataFolder();
+			Fresh.Run(folder, () =>
+			{
+				Boot();
+				ActiveChallenge active = ChallengeManager.ActiveChallenges.Single();
+				active.CompleteRecharge(0);
+				active.challengeId = "removed";
+				active.SetFlag("seen");
+			});
+			Fresh.Run(folder, () =>
+			{
+				Boot();
+				Assert.Equal("coal.win", ChallengeManager.ActiveChallenges.Single().challengeId);
+				Assert.Empty(TestGame.Errors);
+			});
+		}
 
 		[Fact]
 		public void OfferedPerksFollowTheirFiltersAndInstantPerksActAtOnce() => Fresh.Run(() =>
