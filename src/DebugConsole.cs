@@ -169,8 +169,8 @@ public class DebugConsole : PresentableCanvas
     }
 
     /// <summary>
-    /// When hand is true the stage is set to CountCrib while isCrib is false, so the stage and the
-    /// move disagree.
+    /// Fakes player 0 counting the given points in the hand stage, or in the crib stage when hand
+    /// is false.
     /// </summary>
     void SendEventCountPoints(GameMode gameMode, int points, bool hand)
     {
@@ -179,11 +179,11 @@ public class DebugConsole : PresentableCanvas
 
         if (hand)
         {
-            board.UpdateStage(GameStage.CountCrib);
+            board.UpdateStage(GameStage.CountCards);
         }
         else
         {
-            board.UpdateStage(GameStage.CountCards);
+            board.UpdateStage(GameStage.CountCrib);
         }
 
         var move = new CountMove();
@@ -202,7 +202,7 @@ public class DebugConsole : PresentableCanvas
     {
         var config = new GameConfiguration(GameMode.Muggins);
         GameBoard board = GameBoard.BoardWithConfiguration(config);
-        board.UpdateStage(GameStage.MugHand);
+        board.UpdateStage(hand ? GameStage.MugHand : GameStage.MugCrib);
 
         var move = new MugMove();
         move.isCrib = !hand;
@@ -693,18 +693,24 @@ public class DebugConsole : PresentableCanvas
     IEnumerator ResetGoldenHandCount()
     {
         bool done;
-        while (GoldenHandManager.handsAvailable > 0)
+        string failure = null;
+        while (failure == null && GoldenHandManager.handsAvailable > 0)
         {
             done = false;
-            // Errors are ignored; the loop keeps running until handsAvailable reaches zero.
+            // The first error stops the loop and is logged.
             GoldenHandManager.UseHand((string error) =>
             {
+                failure = error;
                 done = true;
             });
             while (done == false)
             {
                 yield return null;
             }
+        }
+        if (failure != null)
+        {
+            Debug.LogError(failure);
         }
     }
 

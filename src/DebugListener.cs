@@ -64,6 +64,7 @@ public class DebugListener {
 
 	public static void Clear() {
 		loggedStatements.Clear();
+		characterCount = 0;
 	}
 
 	public static string Console {
