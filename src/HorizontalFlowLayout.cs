@@ -46,7 +46,8 @@ public class HorizontalFlowLayout : FlowLayout
     }
     else
     {
-      return (containerRect.rect.width / 2) - padding.right - CalculateRequiredWidth();
+      // The padding is part of the required width, so the content block ends padding.right from the edge.
+      return (containerRect.rect.width / 2) - CalculateRequiredWidth() + padding.left;
     }
   }
   

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Activates inactive child Pingers that have never woken, so each gets its Awake once.
+/// Activates inactive child Pingers that have never woken, so each gets its Awake once, and
+/// deactivates them again.
 /// </summary>
 public class PingManager : MonoBehaviour {
 
@@ -12,6 +13,7 @@ public class PingManager : MonoBehaviour {
 
 			if (ping != null && !ping.gameObject.activeInHierarchy && !ping.hasInitialized) {
 				ping.gameObject.SetActive(true);
+				ping.gameObject.SetActive(false);
 			}
 		}
 	}
