@@ -22,6 +22,8 @@ public class MainMenuCard : MonoBehaviour
     public GameModePrefab[] activePrefabs;
     public GameModePrefab[] purchasePrefabs;
 
+    RectTransform card;
+
     // Use this for initialization
     void Start()
     {
@@ -110,8 +112,13 @@ public class MainMenuCard : MonoBehaviour
                 break;
         }
 
-        // The chosen prefab must carry a GameModeButton, which receives this card's mode.
-        RectTransform card = (RectTransform) Instantiate(prefab);
+        // The chosen prefab must carry a GameModeButton, which receives this card's mode; it
+        // replaces the one shown before.
+        if (card != null)
+        {
+            Destroy(card.gameObject);
+        }
+        card = (RectTransform) Instantiate(prefab);
         card.GetComponent<GameModeButton>().gameMode = gameMode;
         card.SetParent(transform, false);
         card.localPosition = Vector3.zero;

@@ -58,11 +58,21 @@ public class StoreCanvas : PresentableStore
                 CatalogItem catalogItem = PlayFabManager.CatalogItemForOffer(specialOffers[i]);
                 var customData = JsonConvert.DeserializeObject<OfferCustomData>(catalogItem.CustomData);
                 PlayFabManager.GetAssetBundle(customData.assetBundleKey, delegate(AssetBundle assetBundle) {
-                    Debug.Log(string.Join(", ", assetBundle.GetAllAssetNames()));
-                    GameObject prefab = assetBundle.LoadAsset<GameObject>(customData.storePrefabPath);
+                    // A bundle that failed to load is null.
+                    GameObject prefab = null;
+                    if (assetBundle != null) {
+                        Debug.Log(string.Join(", ", assetBundle.GetAllAssetNames()));
+                        prefab = assetBundle.LoadAsset<GameObject>(customData.storePrefabPath);
+                    }
 
+                    // An offer without its prefab is left out, but still counts towards the handler.
                     if (prefab == null) {
                         Debug.LogErrorFormat("Could not find prefab: {0}", customData.storePrefabPath);
+                        if (--remaining <= 0)
+                        {
+                            handler();
+                        }
+                        return;
                     }
                     GameObject go = Instantiate(prefab);
                     RectTransform rt = go.GetComponent<RectTransform>();

@@ -123,6 +123,23 @@ namespace Tests.Store
 			return card;
 		}
 
+		// A card's face as its prefab is: a game mode button (kept out of the scene).
+		static RectTransform CardFace(string name)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform), typeof(Button), typeof(GameModeButton));
+			go.SetActive(false);
+			return go.GetComponent<RectTransform>();
+		}
+
+		// The store canvas loading its special offers alone: its items' cards are engine assets.
+		class OfferStore : StoreCanvas
+		{
+			public void LoadOffers(Action handler)
+			{
+				LoadSpecialOffers(SpecialOfferManager.ActiveOffers, handler);
+			}
+		}
+
 		[Fact]
 		public void GameModeIsBoughtWithCoinsOnlyWhenTheyCoverThePrice()
 		{
@@ -155,6 +172,28 @@ namespace Tests.Store
 				Assert.True(AppController.IsMugginsPurchased);
 				Assert.False(PurchaseManager.IsPurchased(GameMode.Shotgun));
 				Assert.Equal(3, PlayFabDataStore.InventoryItemForId("difficulty.Coal").RemainingUses);
+			});
+		}
+
+		[Fact]
+		public void MenuCardShowsOneFaceForTheModesState()
+		{
+			Fresh.Run(() =>
+			{
+				SignIn();
+				PlayFabManager.UpdateExperience(3, 0);
+				MainMenuCard card = MenuCard(GameMode.Muggins);
+				card.lockedPrefab = CardFace("Locked");
+				card.purchasePrefabs = new[] { new GameModePrefab { gameMode = GameMode.Muggins, prefab = CardFace("Purchase") } };
+				card.gameObject.SetActive(true);
+				TestGame.RunUntil(() => card.transform.childCount == 1);
+				Assert.Equal("Locked(Clone)", card.transform.GetChild(0).name);
+
+				// Unlocked, the card swaps its locked face for the purchase one.
+				UnlockManager.UnlockItem("locked.muggins");
+				TestGame.RunUntil(() => card.transform.GetChild(card.transform.childCount - 1).name == "Purchase(Clone)");
+				EngineHost.RunUntil(() => false, 2);
+				Assert.Equal(1, card.transform.childCount);
 			});
 		}
 
@@ -288,6 +327,22 @@ namespace Tests.Store
 				ReloadInventory();
 				Assert.Empty(PlayFabManager.Offers);
 				Assert.Equal(3, GoldenHandManager.handsAvailable);
+			});
+		}
+
+		[Fact]
+		public void StoreFinishesLoadingOffersWithoutTheirCard()
+		{
+			Fresh.Run(() =>
+			{
+				SignIn();
+				GrantOffer("offer.uc.specialoffer.01");
+				// The offer's asset bundle does not load, so there is no card for it.
+				GameObject go = new GameObject("StoreCanvas", typeof(Canvas));
+				go.SetActive(false);
+				bool loaded = false;
+				go.AddComponent<OfferStore>().LoadOffers(() => loaded = true);
+				TestGame.RunUntil(() => loaded);
 			});
 		}
 
