@@ -15,14 +15,14 @@ public class GoldenHandTutorialLoop : StateMachineBehaviour
     public override void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         // hasLooped limits HasLooped to one call per behaviour instance. lastTime keeps the first
-        // sample, so the call comes on the first later frame with a greater time.
+        // sample, so the call comes once the state has played one whole clip length past it.
         if (!hasLooped)
         {
             if (lastTime == -1)
             {
                 lastTime = stateInfo.normalizedTime;
             }
-            else if (lastTime < stateInfo.normalizedTime)
+            else if (lastTime + 1 <= stateInfo.normalizedTime)
             {
                 hasLooped = true;
                 animator.GetComponentInParent<GoldenHandTutorialDialog>().HasLooped();

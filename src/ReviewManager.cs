@@ -181,14 +181,14 @@ public class ReviewManager : MonoBehaviour
                 case ReviewMeCanvas.ReviewResult.Survey:
                     var request = WebViewRequest.GetRequest(SurveyURL);
                     WebView.Show(request, () => {
-                        // In the survey case the completion handler runs here when the web view
-                        // closes, and again right after the switch.
+                        // In the survey case the completion handler runs here, when the web view
+                        // closes, and not after the switch.
                         if (completionHandler != null) completionHandler(true);
                     });
                     AnalyticsManager.Log_ReviewResult(TriggerName, "NegativeClick");
                     TriggerName = null;
                     UserIsUnhappy = true;
-                    break;
+                    return;
                 case ReviewMeCanvas.ReviewResult.DeclinedSurvey:
                     UserIsUnhappy = true;
                     AnalyticsManager.Log_ReviewResult(TriggerName, "NegativeDismiss");

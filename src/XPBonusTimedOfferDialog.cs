@@ -149,9 +149,8 @@ public class XPBonusTimedOfferDialog : PresentableCanvas
   }
 
   /// <summary>
-  /// The handler gets false whether or not the ad succeeded. The session mark is cleared only on
-  /// success, and the dialog is destroyed without calling Dismiss, so the decline bookkeeping is
-  /// skipped.
+  /// The handler gets whether the ad succeeded. The session mark is cleared only on success, and
+  /// the dialog is destroyed without calling Dismiss, so the decline bookkeeping is skipped.
   /// </summary>
   public void ShowAd ()
   {
@@ -166,7 +165,7 @@ public class XPBonusTimedOfferDialog : PresentableCanvas
       }
       if (completionHandler != null)
       {
-        completionHandler (false);
+        completionHandler (success);
       }
       AnalyticsManager.Log_Offer_TimedXPBoostResult (true);
 
