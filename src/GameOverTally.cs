@@ -159,6 +159,8 @@ public class GameOverTally : MonoBehaviour
   private void StartDoublePointCharge(long pointsToAdd)
   {
     var initialPoints = totalPointsLabel.points;
+    // Closing waits again until this charge has finished.
+    canDismiss = false;
     
     LevelManager.AddExperience(pointsToAdd, null);
     

@@ -43,6 +43,11 @@ public class QuickStoreCanvas : StoreCanvas
         });
     }
         
+    void OnDestroy()
+    {
+        NotificationManager.RemoveObserver(this);
+    }
+
     void StartDismiss()
     {
         GetComponent<Animator>().SetTrigger("Trig-Dismiss");

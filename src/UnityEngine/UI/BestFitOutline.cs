@@ -43,6 +43,7 @@ namespace UnityEngine.UI
 			end = verts.Count;
             ApplyShadow(verts, effectColor, start, verts.Count, -effectDistance.x * scale, -effectDistance.y * scale);
 
+			vh.Clear();
 			vh.AddUIVertexTriangleStream(verts);
         }
     }
