@@ -29,8 +29,8 @@ public class AdManager : MonoBehaviour
     public float minSecondsBetweenInterstitials = 15f;
 
 	/// <summary>
-	/// Set in Awake; the static methods assume it is not null, except ShowInterstitialAd, which
-	/// checks.
+	/// Set in Awake; the static methods assume it is not null, except ShowInterstitialAd and
+	/// DebugLog, which check.
 	/// </summary>
 	static AdManager sharedManager;
 	
@@ -173,7 +173,7 @@ public class AdManager : MonoBehaviour
     }
 
 	static void DebugLog(string s) {
-        if(sharedManager.debugMode) 
+        if(sharedManager != null && sharedManager.debugMode) 
     		Debug.Log(s);
 	}
 

@@ -11,6 +11,11 @@ namespace Tests.Ads
 		{
 			Fresh.Run(() =>
 			{
+				// Before the ad manager is made, the interstitial is skipped and its handler still runs.
+				bool skipped = false;
+				AdManager.ShowInterstitialAd(() => skipped = true);
+				Assert.True(skipped);
+
 				TestGame.Boot();
 				TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && MoPubStandIn.Calls.Exists(c => c.StartsWith("requestRewardedVideo")));
 
