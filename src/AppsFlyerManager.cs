@@ -38,7 +38,7 @@ public class AppsFlyerManager : MonoBehaviour {
 			float revenue = (PlayFabManager.TitleData.configuration.adConfiguration.RewardedVideoValue/1000.0f);
 	    	Dictionary<string,string> parameters = new Dictionary<string, string>(){
 				{ "af_currency", "USD" },
-				{ "af_revenue", revenue.ToString() },
+				{ "af_revenue", revenue.ToString(System.Globalization.CultureInfo.InvariantCulture) },
 				{ "af_quantity", "1" }
 			};
 
@@ -49,7 +49,7 @@ public class AppsFlyerManager : MonoBehaviour {
 			float revenue = (PlayFabManager.TitleData.configuration.adConfiguration.InterstitialAdValue/1000.0f);
 	    	Dictionary<string,string> parameters = new Dictionary<string, string>(){
 				{ "af_currency", "USD" },
-				{ "af_revenue", revenue.ToString() },
+				{ "af_revenue", revenue.ToString(System.Globalization.CultureInfo.InvariantCulture) },
 				{ "af_quantity", "1" }
 			};
 
