@@ -130,7 +130,16 @@ public class NewsManager : MonoBehaviour {
 			yield break;
 		}		
 		var text = request.downloadHandler.text;
-		var result = Newtonsoft.Json.JsonConvert.DeserializeObject<NewsService.NewsResponse> (text);
+		NewsService.NewsResponse result = null;
+		try {
+			result = Newtonsoft.Json.JsonConvert.DeserializeObject<NewsService.NewsResponse> (text);
+		} catch (JsonException) {
+		}
+		// An HTTP error page or an empty body is no news answer.
+		if (result == null) {
+			handler(null, "Unreadable news response, HTTP " + request.responseCode);
+			yield break;
+		}
 		if (result.error != null) {
 			handler(null, result.error);
 			yield break;

@@ -140,7 +140,7 @@ public class NewsStory {
 			if (_story.startDate != null) {
 				// Parsed with the invariant culture. A missing start means the story has already
 				// started. A malformed string throws FormatException.
-				val = DateTime.Parse (_story.startDate, CultureInfo.InvariantCulture);
+				val = DateTime.Parse (_story.startDate, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
 			}
 			return val;
 		}
@@ -152,7 +152,7 @@ public class NewsStory {
 			// expiration.
 			DateTime val = DateTime.MaxValue;
 			if (_story.endDate!= null) {
-				val = DateTime.Parse (_story.endDate, CultureInfo.InvariantCulture);
+				val = DateTime.Parse (_story.endDate, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
 			}
 			return val;
 		}
@@ -247,7 +247,7 @@ public class StoryCache
 	Dictionary<string,NewsStory> _storyCache;
 
 	[JsonProperty]
-	Dictionary<string, object> _storyStats;
+	Dictionary<string, Dictionary<string, List<string>>> _storyStats;
 
 	Dictionary<string, NewsStory> storyCache {
 		get {
@@ -258,10 +258,10 @@ public class StoryCache
 		}
 	}
 
-	Dictionary<string, object> storyStats {
+	Dictionary<string, Dictionary<string, List<string>>> storyStats {
 		get {
 			if (_storyStats == null) {
-				_storyStats = new Dictionary<string, object> ();
+				_storyStats = new Dictionary<string, Dictionary<string, List<string>>> ();
 			}
 			return _storyStats;
 		}
@@ -272,9 +272,9 @@ public class StoryCache
 		if (!storyStats.ContainsKey (story.storyId)) {
 			// Stats are keyed by story id. Each entry holds "views" and "clicks" lists of
 			// timestamps, one per event, not counts.
-			storyStats [story.storyId] = new Dictionary <string, object>();
+			storyStats [story.storyId] = new Dictionary <string, List<string>>();
 		}
-		var storyStat = storyStats [story.storyId] as Dictionary<string, object>;
+		var storyStat = storyStats [story.storyId];
 		if (!storyStat.ContainsKey ("views")) {
 			storyStat ["views"] = new List<string>();
 		}
@@ -287,9 +287,9 @@ public class StoryCache
 	void addStoryClick(NewsStory story)
 	{		
 		if (!storyStats.ContainsKey (story.storyId)) {
-			storyStats [story.storyId] = new Dictionary <string, object>();
+			storyStats [story.storyId] = new Dictionary <string, List<string>>();
 		}
-		var storyStat = storyStats [story.storyId] as Dictionary<string, object>;
+		var storyStat = storyStats [story.storyId];
 		if (!storyStat.ContainsKey ("clicks")) {
 			storyStat ["clicks"] = new List<string>();
 		}
@@ -335,7 +335,7 @@ public class StoryCache
 	/// <summary>
 	/// Unlike stories, this hands out the live dictionary.
 	/// </summary>
-	public static Dictionary<string, object> stats {
+	public static Dictionary<string, Dictionary<string, List<string>>> stats {
 		get {
 			return sharedCache.storyStats;	
 		}
@@ -417,8 +417,9 @@ public class StoryCache
 
 	public static void clearStats()
 	{
-		// Nothing is saved here. The emptied stats reach storage only on the next Save.
+		// Saved at once, so stats the server already holds are not sent again after a restart.
 		sharedCache.storyStats.Clear ();
+		Save ();
 	}
 		
 	static StoryCache sharedCache {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -39,6 +40,20 @@ namespace Tests.News
 				Assert.NotNull(NewsManager.getMessage("daily-challenges"));
 				Assert.Null(NewsManager.getMessage("holiday-bonus"));
 
+				// On a device east of UTC a story's end is still the server's UTC time.
+				string zone = Environment.GetEnvironmentVariable("TZ");
+				Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+				TimeZoneInfo.ClearCachedData();
+				try
+				{
+					Assert.Equal((uint)(new DateTime(2099, 12, 31, 23, 59, 59, DateTimeKind.Utc) - DateTime.UtcNow).TotalHours, NewsManager.getMessage("muggins-mode").storyExpiresHours);
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("TZ", zone);
+					TimeZoneInfo.ClearCachedData();
+				}
+
 				// A view is sent with the next request; the server keeps it and the client clears it.
 				NewsManager.getMessage("daily-challenges").markViewed();
 				Assert.Single(NewsService.StoryCache.stats);
@@ -47,12 +62,48 @@ namespace Tests.News
 				Assert.Contains("daily-challenges", File.ReadAllText(NewsServer.StatsPath));
 				Assert.Equal(1u, NewsManager.getMessage("daily-challenges").storyViews);
 
+				// An answer that is no news (a missing page) is logged as such.
+				GameObject.Find("NewsManager").GetComponent<NewsManager>().url = url + "-missing";
+				NewsManager.retrieveMessages();
+				RunUntil(() => TestGame.Errors.Exists(e => e.Contains("HTTP 404")));
+
 				// Without the server the error is logged and the cache stays.
 				server.StopAsync().Wait();
 				NewsManager.retrieveMessages();
 				RunUntil(() => TestGame.Errors.Exists(e => e.Contains(new Uri(url).Authority)));
 				Assert.Equal(2, NewsManager.getMessages().Count);
 			});
+		}
+
+		[Fact]
+		public void StatsKeptOverARestartAreSentOnce()
+		{
+			string folder = Fresh.NewDataFolder();
+			Fresh.Run(folder, () =>
+			{
+				WebApplication server = NewsServer.Start(0);
+				TestGame.Boot();
+				GameObject.Find("NewsManager").GetComponent<NewsManager>().url = server.Urls.First() + "/story";
+				RunUntil(() => NewsManager.getMessages().Count == 2);
+				NewsManager.getMessage("daily-challenges").markViewed();
+				server.StopAsync().Wait();
+			});
+			Fresh.Run(folder, () =>
+			{
+				// The view kept from the last launch goes with this launch's view and click.
+				WebApplication server = NewsServer.Start(0);
+				TestGame.Boot();
+				GameObject.Find("NewsManager").GetComponent<NewsManager>().url = server.Urls.First() + "/story";
+				NewsManager.getMessage("daily-challenges").markViewed();
+				NewsManager.getMessage("daily-challenges").markClicked();
+				RunUntil(() => NewsService.StoryCache.stats.Count == 0);
+				server.StopAsync().Wait();
+				JToken kept = JObject.Parse(File.ReadAllText(NewsServer.StatsPath))["daily-challenges"];
+				Assert.Equal(2, kept["views"].Count());
+				Assert.Single(kept["clicks"]);
+			});
+			// Once sent, they are not sent again.
+			Fresh.Run(folder, () => Assert.Empty(NewsService.StoryCache.stats));
 		}
 	}
 }
