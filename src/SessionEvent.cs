@@ -21,7 +21,7 @@ public class SessionEvent : AppEvent {
 		count = Convert.ToInt32(dict["count"]);
 		// A missing or differently formatted date makes TryParseExact fail silently, leaving
 		// DateTime.MinValue.
-		DateTime.TryParseExact(dict["date"] as string, DATE_FORMAT, null, System.Globalization.DateTimeStyles.AssumeUniversal, out timestamp);
+		DateTime.TryParseExact(dict["date"] as string, DATE_FORMAT, null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out timestamp);
 		date = timestamp;
 	}
 	

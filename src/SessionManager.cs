@@ -126,14 +126,14 @@ public class SessionManager : MonoBehaviour {
 
     #region - Session Tracking
 
-    float pauseTime;
+    DateTime pauseTime = DateTime.UtcNow;
 
     void OnApplicationPause(bool pauseStatus) {
         if (pauseStatus == true) {
-            pauseTime = Time.time;
+            pauseTime = DateTime.UtcNow;
         }
         else {
-            var diff = (Time.time - pauseTime);
+            var diff = (DateTime.UtcNow - pauseTime).TotalSeconds;
             // A return from background after more than 300 seconds counts as a new session.
             if (diff > 300) {
                 RecordSessionStart();
