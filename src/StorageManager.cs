@@ -81,18 +81,21 @@ public class StorageManager : MonoBehaviour
     public static void ClearStatisticsObject() {
         if (sharedManager.appState != null && sharedManager.appState.ContainsKey ("statistics")) {
             sharedManager.appState.Remove ("statistics");
+            sharedManager.AppStateUpdated ();
         }
     }
 
     public static void ClearPendingAppEvents() {            
         if (sharedManager.pendingEvents != null && sharedManager.pendingEvents.Count > 0) {
             sharedManager.pendingEvents.Clear();
+            sharedManager.AppEventsUpdated();
         }
     }
 
     public static void ClearSessionsObject() {
         if (sharedManager.appState != null && sharedManager.appState.ContainsKey ("sessions")) {
             sharedManager.appState.Remove ("sessions");
+            sharedManager.AppStateUpdated ();
         }
     }
 
@@ -145,11 +148,10 @@ public class StorageManager : MonoBehaviour
         foreach(AppEvent appEvent in events) {
             if(filter(appEvent)) {
                 Debug.Log ("Removing app event: " + appEvent.type);
-                // Removal is not followed by AppEventsUpdated, so the stored pendingEvents JSON is
-                // not rewritten here.
                 this.pendingEvents.Remove (appEvent);
             }
         }
+        AppEventsUpdated ();
     } 
 
     private List<AppEvent> LoadPendingEvents() {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Cribbage;
 using Tests.Support;
 using UnityEngine;
@@ -61,6 +62,29 @@ namespace Tests.Start
 			Fresh.Run(folder, FirstLaunch);
 			Fresh.Run(folder, ReturningLaunch);
 			Fresh.Run(folder, () => Assert.Equal(2, GameConfiguration.DefaultForGameType(GameMode.Classic).Difficulty));
+		}
+
+		// An earlier version's data: statistics and pending session events, of which one is dropped
+		// before the next launch. The login migrates them once.
+		[Fact]
+		public void EarlierVersionsDataIsMigratedOnce()
+		{
+			string folder = Fresh.NewDataFolder();
+			Fresh.Run(folder, () =>
+			{
+				var statistics = new Dictionary<string, object> { { "Classic-Coal-Victory", 3 } };
+				PlayerPrefs.SetString("localAppState", StorageManager.ObjectToJson(new Dictionary<string, object> { { "statistics", statistics } }));
+				StorageManager.AddAppEvent(new SessionEvent());
+				StorageManager.AddAppEvent(new SessionEvent { count = 2 });
+				StorageManager.RemoveAppEvents(e => ((SessionEvent)e).count == 2);
+			});
+			Fresh.Run(folder, () =>
+			{
+				Assert.Single(StorageManager.PendingAppEvents);
+				TestGame.Boot();
+				TestGame.RunUntil(() => PlayFabManager.IsLoggedIn && !PlayFabMigrator.IsMigrationRequired);
+			});
+			Fresh.Run(folder, () => Assert.False(PlayFabMigrator.IsMigrationRequired));
 		}
 
 		// Without a network the first launch waits: no intro, no account, until the network returns.
