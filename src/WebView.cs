@@ -6,13 +6,13 @@ using Newtonsoft.Json;
 public class WebView {
 
 	public static void Show(WebViewRequest request, System.Action completionHandler = null) {
-		// Held at false; desktop players and the editor still open the system browser.
+		// Held at false; the editor and every player but Android's still open the system browser.
 		bool useInAppBrowser = false;
 
-		if (useInAppBrowser || Application.isEditor || Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.WindowsPlayer) {
+		if (useInAppBrowser || Application.isEditor || Application.platform != RuntimePlatform.Android) {
 			Application.OpenURL(request.urlWithQueryString);
-			// The external path calls completionHandler right away; the embedded path never calls
-			// it.
+			// The external path calls completionHandler right away; the embedded path calls it when
+			// the web view closes.
 			if (completionHandler != null) completionHandler();
 		} else {
 			WebViewImpl webView = null;
@@ -24,6 +24,7 @@ public class WebView {
 
 			Debug.Log("New web view: " + go.name + "->" + webView.GetType().Name);
 			webView.debugEnabled = true;
+			webView.completionHandler = completionHandler;
 			webView.LoadRequest(request);
 		}
 	}

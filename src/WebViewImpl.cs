@@ -6,7 +6,7 @@ public abstract class WebViewImpl : MonoBehaviour {
 	WebViewRequest request;
 	bool isInitialized;
 	System.Action initCompletionHandler;
-	System.Action completionHandler;
+	public System.Action completionHandler;
 
 	ActivityOverlay overlay;
 
@@ -88,6 +88,7 @@ public abstract class WebViewImpl : MonoBehaviour {
 		if (debugEnabled) Debug.Log("Destroying: " + this.name);
 		Time.timeScale = 1;
 		overlay.Dismiss();
+		if (completionHandler != null) completionHandler();
 		GameObject.Destroy (this.gameObject);
 	}
 }

@@ -32,6 +32,15 @@ namespace Tests.Contact
 				Assert.Equal(PlayFabManager.PlayFabId, (string)diagnostics["playFabId"]);
 				Assert.Equal(0f, Time.timeScale);
 
+				// A page shown with a handler runs it when the page is closed (the plugin's callback).
+				bool closed = false;
+				WebView.Show(WebViewRequest.GetRequest("https://www.support.example/survey"), () => closed = true);
+				TestGame.RunUntil(() => WebViewPlugin.Pages.Count > 1);
+				foreach (WebViewImpl view in UnityEngine.Object.FindObjectsOfType<WebViewImpl>())
+					AndroidJavaClass.UnitySendMessage(view.name, "onClosed", "");
+				TestGame.RunUntil(() => closed);
+				Assert.Equal(1f, Time.timeScale);
+
 				// The review prompt waits for level 4, fewer than four declines, a level not prompted at
 				// before and a trigger since the last prompt (a watched ad: a level-up is one only at
 				// random, so levels are set here).
