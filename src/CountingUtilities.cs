@@ -897,9 +897,9 @@ public class CountingUtilities
 		}
 
 
-		// Assumes five cards once the top card is added; with fewer, i reaches past the end and
-		// nothing is left out.
-		for (int i = 0; i < 5; i++)
+		// Each card left out in turn: the four-card sums of a five-card show, or the three-card
+		// sums of a four-card hand without a top card.
+		for (int i = 0; i < cards.Count; i++)
 		{
 			var explanationMove = ExplanationMove.Get();
 			total = 0;
@@ -942,7 +942,8 @@ public class CountingUtilities
 		}
 
 		// Each of the 10 index pairs splits five cards into a pair and its remaining three, so
-		// every two- and three-card subset is tested exactly once.
+		// every two- and three-card subset is tested exactly once. Four cards have their threes
+		// summed above, and each pair's remainder is another pair, so only the pair is counted.
 		for (int i = 0; i < 4; i++)
 		{
 			for (int j = i + 1; j < 5;j ++)
@@ -993,7 +994,7 @@ public class CountingUtilities
 					}
 					result += 2;
 				}
-				if (totalB == 15)
+				if (totalB == 15 && cards.Count == 5)
 				{
 					if (move != null)
 					{

@@ -89,7 +89,7 @@ namespace CardLibrary
 		public PlayingCard DealCardAtIndex(int index) {
 			if (cards.Count > 0) {
 				PlayingCard retVal = cards[index];
-				cards.Remove(retVal);
+				cards.RemoveAt(index);
 				return retVal;
 			}
 			return null;
@@ -231,7 +231,7 @@ namespace CardLibrary
 			for (int i=0;i < cards.Count;i++) {
 				var collectionCard = cards[i];
 				if (collectionCard.UniqueId == card.UniqueId) {
-					cards.Remove(collectionCard);
+					cards.RemoveAt(i);
 					return true;
 				}
 			}
@@ -267,11 +267,13 @@ namespace CardLibrary
 		#endregion
 
 		/// <summary>
-		/// Reference match first, then id match, so copies are found too; -1 when absent.
+		/// Reference match first, then id match, so copies are found too, then an equal card; -1
+		/// when absent.
 		/// </summary>
 		public int IndexOfCard(PlayingCard card) {
-			if (cards.Contains(card)) {
-				return cards.IndexOf(card);
+			int index = cards.FindIndex(c => ReferenceEquals(c, card));
+			if (index >= 0) {
+				return index;
 			}
 			//We do this loop to fix a bug we had that if we had two cards with the same suit and rank
 			//An c# object comparison would say they weren't the same object
@@ -282,7 +284,7 @@ namespace CardLibrary
 				}
 			}
 			
-			return -1;
+			return cards.IndexOf(card);
 		}
 
         public override string ToString ()

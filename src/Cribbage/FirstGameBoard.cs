@@ -40,14 +40,14 @@ namespace Cribbage
         /// Each entry is seven cards for the local player's hand; the last card is kept back as the
         /// cut card. A null entry makes that deal ordinary.
         /// </summary>
-        static List<string> fixedHandCardList = new List<string>
+        List<string> fixedHandCardList = new List<string>
          {
              "8D,9H,10H,8H,KD,QC,9D",
              "8H,8S,8C,7C,2H,QC,AC",
              "8H,7H,8S,7S,KH,10D,7C",
              "5C,4C,3C,5H,8D,9D,5S",
              "5H,6D,7S,8C,AD,3D,7H",
-             "3H,7H,7D,5D,9C,QC,5D",
+             "3H,7H,7D,5D,9C,QC,5S",
              "JH,QH,JS,5H,8C,9D,5D",
              "4H,5H,6H,7H,AC,9S,7C"
          };

@@ -18,8 +18,8 @@ namespace Cribbage
         Dictionary<string, object> properties;
 
         /// <summary>
-        /// Every key is written here so the getters below never hit a missing key; the casts
-        /// require the same value types to be stored back.
+        /// Every key is written here so the getters below never hit a missing key; numbers are
+        /// converted, as a saved hint reads them back as 64-bit values.
         /// </summary>
         public Hint (){
             properties = new Dictionary<string, object>();
@@ -37,12 +37,12 @@ namespace Cribbage
 
 
         public MoveType Type{
-            get{ return (MoveType)properties["type"]; }
+            get{ return (MoveType)Convert.ToInt32(properties["type"]); }
             set{ properties["type"] = value; }
         }
 
         public int Player{
-            get{ return (int)properties["player"]; }
+            get{ return Convert.ToInt32(properties["player"]); }
             set{ properties["player"] = value; }
         }
 

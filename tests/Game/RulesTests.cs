@@ -177,6 +177,11 @@ namespace Tests.Game
 				Peg(board, "4C 5S");
 				Assert.Equal(new PlayingCard("6D"), ((CardMove)board.Hint.Move).Card);
 				Assert.Equal("Earn 2 Points for reaching 15", board.Hint.Reason);
+				// The hint of a saved board reads back whole.
+				Hint saved = StorageManager.ObjectFromJson<GameBoard>(StorageManager.ObjectToJson(board)).Hint;
+				Assert.Equal(0, saved.Player);
+				Assert.Equal(MoveType.CardPlay, saved.Type);
+				Assert.Equal(new PlayingCard("6D"), ((CardMove)saved.Move).Card);
 				// On 7 and 6 the 8 makes a run of three; a second 7 makes none.
 				board = Round(Classic(1), "7H,7C,8D,KS,AH,AD", "6S,9C,10D,JD,AC,AS", "3C");
 				Peg(board, "7H 6S");
@@ -185,6 +190,43 @@ namespace Tests.Game
 				board = Round(Classic(2), "4C,6D,9C,10S,AH,AD", "5S,7C,8H,JD,AC,AS", "2C");
 				Peg(board, "4C 5S");
 				Assert.Null(board.Hint);
+			});
+		}
+
+		[Fact]
+		public void DuplicateCardsOfTwoDecks()
+		{
+			// Each card of the second deck equals one of the first: the card asked for is the one
+			// found, removed or dealt.
+			CardCollection decks = Deck.NewStandardDeck(2);
+			PlayingCard first = decks[0];
+			PlayingCard second = decks[52];
+			Assert.Equal(52, decks.IndexOfCard(second));
+			Assert.True(decks.Remove(second));
+			Assert.Same(first, decks[0]);
+			PlayingCard king = decks[51];
+			Assert.Equal(king, decks.DealCard());
+			Assert.Same(king, decks[51]);
+			Assert.Equal(102, decks.Count);
+		}
+
+		[Fact]
+		public void TutorialFixedDeals()
+		{
+			Fresh.Run(() =>
+			{
+				// A player twelve behind gets every fixed deal: six cards, and a cut card that is
+				// neither in the hand nor left in the deck.
+				FirstGameBoard board = new FirstGameBoard(new GameConfiguration(GameMode.Classic));
+				board.CurrentScores[0] = 60;
+				board.CurrentScores[1] = 90;
+				for (int deal = 0; deal < 8; deal++)
+				{
+					DealMove move = board.GetDealMove();
+					PlayingCard cut = board.GetCutDeckMove().Card;
+					Assert.Equal(-1, move.DealtCards[0].IndexOfCard(cut));
+					Assert.Equal(39, move.Deck.Count);
+				}
 			});
 		}
 	}
