@@ -580,7 +580,7 @@ public class ComputerPlayer
 							score += 100;
 						}
 						
-						if (difficultyLevel >= (int)ComputerThinkLevel.ThreeTimeWinner && board.DiscardPile.Count >= 2) {
+						if (difficultyLevel >= (int)ComputerThinkLevel.ThreeTimeWinner && board.DiscardPile.Count >= 2 && cardDiscard.Rank == move.Card.Rank) {
 							var beforeTopCard = board.DiscardPile[board.DiscardPile.Count - 2];
 							
 							if (beforeTopCard.Rank == move.Card.Rank) {
@@ -601,7 +601,7 @@ public class ComputerPlayer
 						// Below 200, a card the opponent could pair with under 31 is penalised.
 						if (difficultyLevel >= (int)ComputerThinkLevel.Master && score < 200) {
 							
-							int trueValue = cardDiscard.Rank;
+							int trueValue = move.Card.Rank;
 							if (trueValue > 10) {
 								trueValue = 10;
 							}

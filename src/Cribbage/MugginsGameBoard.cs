@@ -242,7 +242,7 @@ public class MugginsGameBoard : GameBoard
 		}
 		else {
 			if (Stage == GameStage.MugHand) {
-				if (move.Player == cribPlayer) {
+				if (move.Player != cribPlayer) {
 					UpdateStage(GameStage.CountCards);
 				}
 				else {
