@@ -236,6 +236,7 @@ public class CardController : MonoBehaviour, IPointerClickHandler, IPointerEnter
 		}
 		else {
 			cardBack.enabled = true;
+			cardBack.gameObject.SetActive(true);
 			// Face-down cards destroy their face rather than hiding it, so it is rebuilt on the
 			// next reveal.
 			ReleaseCardFace();

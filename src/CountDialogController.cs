@@ -88,7 +88,7 @@ public class CountDialogController : DialogController {
 		cc.transform.SetParent(topCardView.transform.parent, false);
 		cc.transform.position = topCardView.transform.position;
 		cc.transform.localScale = topCardView.transform.localScale;
-		DestroyObject(topCardView);
+		DestroyObject(topCardView.gameObject);
 		topCardView = cc;
 	}
 	

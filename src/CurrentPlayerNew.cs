@@ -19,8 +19,8 @@ public class CurrentPlayerNew : MonoBehaviour
 	bool isCurrentPlayer;
 
 	/// <summary>
-	/// isCurrentPlayer starts false, so Start applies the inactive look. gradient is assigned only
-	/// here, and CurrentPlayerChanged uses it.
+	/// isCurrentPlayer starts false, so Start applies the inactive look. CurrentPlayerChanged
+	/// fetches gradient itself when it runs before Start.
 	/// </summary>
 	void Start()
 	{
@@ -58,6 +58,11 @@ public class CurrentPlayerNew : MonoBehaviour
 
 	private void CurrentPlayerChanged()
 	{
+		if(null == gradient)
+		{
+			gradient = GetComponent<UIEffects.Gradient>();
+		}
+
 		if(isCurrentPlayer)
 		{
 			Image.sprite = activeImage;

@@ -80,8 +80,8 @@ public class DiscardDialogController : DialogController
   }
 
   /// <summary>
-  /// When all slots are full, the second card moves into slot 0 and the new one goes into slot 1,
-  /// so the oldest pick is dropped from the list.
+  /// When all slots are full, the oldest pick is handed back through CardRemoved, the second card
+  /// moves into slot 0 and the new one goes into slot 1.
   /// </summary>
   public void Add (CardController cc)
   {
@@ -89,6 +89,7 @@ public class DiscardDialogController : DialogController
 
     if (slotId == -1)
     {
+      CardRemoved (cards [0]);
       cards [0] = cards [1];
       cards [1] = null;
       cards [0].transform.position = dropLocations [0].transform.position;

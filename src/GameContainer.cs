@@ -253,7 +253,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         this.ShowPlayerIndicators();
 
-        CurrentPlayerIndicator indicatorForPlayer = PlayerIndicatorForPlayerId(playerId);
+        CurrentPlayerIndicator indicatorForPlayer = playerId == -1 ? null : PlayerIndicatorForPlayerId(playerId);
 
         for (int i = 0; i < board.Configuration.PlayerCount; ++i)
         {
@@ -1359,12 +1359,13 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         moveBeingApplied = null;
         ClearCurrentPlayer();
 
-        // The handler is cleared only after it runs; if it calls ApplyMove, that call stores a new
-        // handler which this line then sets back to null.
+        // The handler is cleared before it runs, so a handler that calls ApplyMove keeps the new
+        // handler that call stores.
         if (moveCompletionHandler != null)
         {
-            moveCompletionHandler(moveApplied);
+            Action<Move> handler = moveCompletionHandler;
             moveCompletionHandler = null;
+            handler(moveApplied);
         }
     }
     public void ClearBoard()

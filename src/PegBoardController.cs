@@ -221,7 +221,7 @@ public class PegBoardController : MonoBehaviour
 				{ AddPegHilightForPlayer(i); }
 
 			//Remove unneeded hilights
-			while((p.score > 0) && (p.score <= pegHoleHilights.Count))
+			while((pegHoleHilights.Count > 0) && (p.score <= pegHoleHilights.Count))
 					{ RemoveHilightForPlayer(i); }
 		}
 

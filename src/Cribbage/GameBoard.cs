@@ -1896,12 +1896,12 @@ namespace Cribbage {
         }
 
         /// <summary>
-        /// Runs once, guarded on the Ended stage. Because UpdateStage ignores changes after
-        /// GameOver, the stage can stay GameOver and these steps then run again on a later call.
+        /// Runs once, guarded on the Ended stage, which is set directly since UpdateStage ignores
+        /// changes after GameOver.
         /// </summary>
         public void EndGame()  {
             if (stage != GameStage.Ended) {
-                UpdateStage(GameStage.Ended);
+                stage = GameStage.Ended;
                 CreateGameStatistics();
                 StatisticsManager.RecordGameStatistics(this);
                 AnalyticsManager.Log_ScoreActions(PlayerScoreActions, this);

@@ -91,6 +91,41 @@ namespace Tests.Game
 		}
 	}
 
+	/// <summary>
+	/// The game scene's container with two hands and two turn indicators and no other scene
+	/// objects; a move it hands on to HandleAdditionalMoveType (a mug's answer) ends a frame later.
+	/// </summary>
+	class TableContainer : GameContainer
+	{
+		void Awake()
+		{
+		}
+
+		public void Load(GameBoard board)
+		{
+			this.board = board;
+			handControllers = new HandController[2];
+			playerIndicators = new CurrentPlayerIndicator[2];
+			for (int i = 0; i < 2; i++)
+			{
+				handControllers[i] = new GameObject("Hand", typeof(RectTransform)).AddComponent<HandController>();
+				playerIndicators[i] = new GameObject("Indicator").AddComponent<CurrentPlayerIndicator>();
+				playerIndicators[i].indicator = new GameObject("Plain", typeof(RectTransform)).GetComponent<RectTransform>();
+				playerIndicators[i].hilighedIndicator = new GameObject("Lit", typeof(RectTransform)).GetComponent<RectTransform>();
+			}
+		}
+
+		public bool ShowsCurrentPlayer
+		{
+			get { return playerIndicators[0].IsCurrentPlayer || playerIndicators[1].IsCurrentPlayer; }
+		}
+
+		protected override void HandleAdditionalMoveType(Move move)
+		{
+			EngineHost.Post(SignalMoveCompleted);
+		}
+	}
+
 	public class GameTests
 	{
 		// Launches the game and waits for the sign-in, as a player would before choosing a game; a
@@ -129,6 +164,10 @@ namespace Tests.Game
 			Assert.Equal(movesBefore + posted, board.MoveCounter);
 			Assert.NotNull(board.Statistics);
 			Assert.False(AppManager.InProgressSavedGame);
+			// The end is recorded once, however often it is asked for.
+			int xp = LevelManager.awardedXP;
+			board.EndGame();
+			Assert.Equal(xp, LevelManager.awardedXP);
 			return board;
 		}
 
@@ -200,6 +239,36 @@ namespace Tests.Game
 				Assert.NotNull(saved);
 				Assert.Equal(File.ReadAllText(Path.Combine(EngineHost.DataPath, "board.txt")), Describe(saved) + saved.MoveCounter);
 				Assert.Same(saved, PlayToEnd(AppController.ResumeSavedGame, saved.MoveCounter));
+			});
+		}
+
+		[Fact]
+		public void MoveAppliedFromCompletion()
+		{
+			Fresh.Run(() =>
+			{
+				// As the controller does, the next move is applied from the last one's completion;
+				// it reports its own, and once moves end no player is shown as the current one.
+				TableContainer container = new GameObject("Game").AddComponent<TableContainer>();
+				container.Load(GameBoard.BoardWithConfiguration(new GameConfiguration(GameMode.Muggins)));
+				bool done = false;
+				container.ApplyMove(new NoMugMove(), (Move first) => container.ApplyMove(new NoMugMove(), (Move second) => done = true));
+				TestGame.RunUntil(() => done, 10);
+				Assert.False(container.ShowsCurrentPlayer);
+			});
+		}
+
+		[Fact]
+		public void TurnShownBeforeStart()
+		{
+			Fresh.Run(() =>
+			{
+				// The turn is set as soon as the indicator is made, before the engine starts it.
+				GameObject go = new GameObject("Current", typeof(RectTransform), typeof(UIEffects.Gradient), typeof(CurrentPlayerNew));
+				CurrentPlayerNew current = go.GetComponent<CurrentPlayerNew>();
+				current.activeStartColor = Color.red;
+				current.IsCurrentPlayer = true;
+				Assert.Equal(Color.red, go.GetComponent<UIEffects.Gradient>().vertex1);
 			});
 		}
 	}
