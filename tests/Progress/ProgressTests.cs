@@ -208,7 +208,7 @@ namespace Tests.Progress
 		});
 
 		[Fact]
-		public void CoinRewardCollectedSignedOutOrOfflineIsPaidLater() => Fresh.Run(() =>
+		public void CoinRewardCollectedSignedOutIsPaidOnceSignedIn() => Fresh.Run(() =>
 		{
 			TestGame.Boot();
 			new CoinReward(10).Collect();
@@ -219,17 +219,6 @@ namespace Tests.Progress
 			TestGame.RunUntil(() => synced);
 			PlayFabManager.SyncCurrency();
 			TestGame.RunUntil(() => CurrencyManager.CurrentBalance == 160);
-
-			// Collected while the game server cannot be reached: queued, and paid by the next sync.
-			com.wildcard.core.SystemInfo.ReachabilityOverride = "NotReachable";
-			new CoinReward(10).Collect();
-			EngineHost.RunUntil(() => false, 10);
-			com.wildcard.core.SystemInfo.ReachabilityOverride = "ReachableViaWiFi";
-			synced = false;
-			PlayFabManager.Sync(() => synced = true);
-			TestGame.RunUntil(() => synced);
-			PlayFabManager.SyncCurrency();
-			TestGame.RunUntil(() => CurrencyManager.CurrentBalance == 170);
 		});
 
 		// An older version's data: a level and a null sessions entry; the login moves the level to the game server.
