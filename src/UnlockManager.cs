@@ -213,6 +213,8 @@ public class UnlockManager : MonoBehaviour
 	public static void LockItem(string id)
 	{
 		sharedManager.legacyUnlockedItems.Remove(id);
+		PlayFabDataStore.unlockedItems.Remove(id);
+		PlayFabDataStore.MarkDirty(PlayFabDataStore.unlockedItems);
 	}
 	
 	/// <summary>
