@@ -65,9 +65,9 @@ public class ComputerPlayer
 		bool has5 = false;
 		
 		for (int i=0;i < hand.Count;i++) {
-			PlayingCard tf = hand[i];
+			PlayingCard card = hand[i];
 			
-			if (tf.Rank == 5) {
+			if (card.Rank == 5) {
 				has5 = true;
 			}
 		}
@@ -118,12 +118,12 @@ public class ComputerPlayer
 
 				if (discardRuns) {
 					for (int j=0;j < hand.Count;j++) {
-						PlayingCard joCard = hand[j];
+						PlayingCard otherCard = hand[j];
 
 						//If we are looking at a card that isn't the card we are computing the
 						//Score for
 						if (j != i) {
-							if (cardDiscard.Rank == joCard.Rank + 1 || joCard.Rank == cardDiscard.Rank + 1) {
+							if (cardDiscard.Rank == otherCard.Rank + 1 || otherCard.Rank == cardDiscard.Rank + 1) {
 								discardScores[i] += 5;
 							}
 						}
@@ -683,7 +683,7 @@ public class ComputerPlayer
 	public int GetMistake (int points, int current) {
 		int mistake = 0;
 
-		int ai4Mistake = UnityEngine.Random.Range(0, 100);
+		int mistakeRoll = UnityEngine.Random.Range(0, 100);
 
 		// 40% by default, shrinking with difficulty from 20% down to 1%.
 		int mistakeChance = 40;
@@ -711,7 +711,7 @@ public class ComputerPlayer
 			mistakeChance = 1;
 		}
 		
-		if (ai4Mistake < mistakeChance) {
+		if (mistakeRoll < mistakeChance) {
 			mistake = points;
 		}
 
