@@ -81,8 +81,8 @@ public class GameOverPanel : MonoBehaviour
 
     private void ReplaceTransformWithCard(Transform target, PlayingCard card)
     {
-        RectTransform r = CardFactory.FaceForCard(card).transform as RectTransform;
-        ReplaceTransform((RectTransform)target, r);
+        RectTransform face = CardFactory.FaceForCard(card).transform as RectTransform;
+        ReplaceTransform((RectTransform)target, face);
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public class RoundSummaryDialog : ShareDialogController {
 	public void ShowSummaryForBoard(GameBoard board) {
 		this.board = board;
 
-		int[] handPoints = new int[2];
+		int[] totalPoints = new int[2];
 		int[] playPoints = new int[2];
 
 		roundSummaryLabel.text = "Round " + board.CurrentRound + " Results";
@@ -69,28 +69,28 @@ public class RoundSummaryDialog : ShareDialogController {
 					if (n == move.Player) {
 						cribScoreLabels[n].Active = true;
 						cribScoreLabels[n].Score = move.Points;
-                        // handPoints collects the running total: hand, crib and play points.
-                        handPoints[ n ] += move.Points;
+                        // totalPoints collects the running total: hand, crib and play points.
+                        totalPoints[ n ] += move.Points;
 					} else {
 						cribScoreLabels[n].Active = false;
 					}
 				}
 			} else {
 				handScoreLabels[move.Player].Score = move.Points;
-                handPoints[ move.Player ] += move.Points;
+                totalPoints[ move.Player ] += move.Points;
 			}
 		}
 		
 		// Pegging points count in both the play column and the total.
 		foreach (ScoredMove move in board.PlayMoves) {
-			handPoints[move.Player] += move.Points;
+			totalPoints[move.Player] += move.Points;
 
             playPoints[move.Player] += move.Points;
 		}
 
-		for (int i = 0; i < handPoints.Length; i++) {
+		for (int i = 0; i < totalPoints.Length; i++) {
 			playScoreLabels[i].Score = playPoints[i];
-			totalScoreLabels[i].Score = handPoints[i];
+			totalScoreLabels[i].Score = totalPoints[i];
 		}
 
         int bestHandPoints = 0;
@@ -135,9 +135,9 @@ public class RoundSummaryDialog : ShareDialogController {
 	}
 
     private void ReplaceTransformWithCard(Transform target, PlayingCard card) {
-		RectTransform tf = CardFactory.FaceForCard(card).transform as RectTransform;
+		RectTransform face = CardFactory.FaceForCard(card).transform as RectTransform;
 		
-		ReplaceTransform(target as RectTransform, tf);
+		ReplaceTransform(target as RectTransform, face);
 	}
 
 	/// <summary>
