@@ -1005,16 +1005,16 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
             discardDialogController.SetPlayer(board.CribPlayer);
             discardDialogController.DialogFinished += () =>
             {
-                DiscardMove dskMove = new DiscardMove();
+                DiscardMove discardMove = new DiscardMove();
                 // Reads slots 0 and 1 directly, so the dialog must hold two cards when it
                 // finishes.
-                dskMove.FirstCard = discardDialogController.Cards[0];
-                dskMove.SecondCard = discardDialogController.Cards[1];
+                discardMove.FirstCard = discardDialogController.Cards[0];
+                discardMove.SecondCard = discardDialogController.Cards[1];
                 foreach (CardController cc in HandControllerForPlayerId(board.CurrentPlayer).cards)
                 {
                     cc.CardSelected = null;
                 }
-                MakeMove(dskMove);
+                MakeMove(discardMove);
                 // Nulled after the move is sent, so the next deal can open a new dialog.
                 discardDialogController = null;
             };
