@@ -1836,9 +1836,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
         // Notifications attach to the parent, so ClearBoard does not destroy them.
         notificationTransform.SetParent(this.transform.parent, false);
         controller.NotificationFinished += handler;
-        T val = notificationTransform.GetComponent<T>();
-
-        return val;
+        return notificationTransform.GetComponent<T>();
     }
 
     public virtual void HandleGameOver()

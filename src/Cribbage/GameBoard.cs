@@ -706,8 +706,7 @@ namespace Cribbage {
             get {
                 object prop = null;
                 if (properties.TryGetValue ("goldenHandTopCard", out prop)) {
-                    PlayingCard card = (PlayingCard)prop;
-                    return card;
+                    return (PlayingCard)prop;
                 } else {
                     return null;
                 }

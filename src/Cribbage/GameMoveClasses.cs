@@ -290,8 +290,7 @@ namespace Cribbage
         }
 
         static object CollectionAllocator() {
-            var cl = new ExplanationMove();
-            return cl;
+            return new ExplanationMove();
         }
 
         static void PoolCleanup(System.Object o) {
