@@ -111,7 +111,7 @@ public class CardFactory : MonoBehaviour {
                 prefab = (GameObject) Resources.Load("Cards/" + key, typeof(GameObject));
                 prefabCache[key] = prefab;
             }
-            GameObject go = (GameObject) Instantiate(prefab);
+            GameObject go = Instantiate(prefab);
             cardFace = go.GetComponent<PlayingCardFace>();
             cardFace.identifier = key;
             // Golden cards reuse the normal face prefab, with only the base image swapped for the
@@ -129,7 +129,7 @@ public class CardFactory : MonoBehaviour {
     CardController createControllerForCard(PlayingCard card) {
 
         GameObject cardPrefabObj = cardPrefab;
-		GameObject go = (GameObject)Instantiate(cardPrefabObj);
+		GameObject go = Instantiate(cardPrefabObj);
 		CardController gameCard = go.GetComponent<CardController>();
         gameCard.Card = card;
 		// New cards go to the end of their siblings so they draw above existing ones.
@@ -143,7 +143,7 @@ public class CardFactory : MonoBehaviour {
     {
 
         GameObject cardPrefabObj = goldenCardPrefab;
-        GameObject go = (GameObject)Instantiate(cardPrefabObj);
+        GameObject go = Instantiate(cardPrefabObj);
         CardController gameCard = go.GetComponent<CardController>();
         gameCard.Card = card;
         gameCard.BringToFront();

@@ -57,7 +57,7 @@ public class GameOverController : PresentableCanvas
 
         
         GameObject prefab = (GameObject)Resources.Load(path, (typeof(GameObject)));
-        GameObject go = (GameObject)Instantiate(prefab);
+        GameObject go = Instantiate(prefab);
         GameOverController gc = go.GetComponent<GameOverController>();
 
         // These values are assigned after Instantiate but before Start runs on the next frame, so
