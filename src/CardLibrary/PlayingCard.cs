@@ -48,7 +48,7 @@ namespace CardLibrary
         /// Copies every field, so the copy compares equal and keeps the same group, played and
         /// golden flags.
         /// </summary>
-        public PlayingCard(PlayingCard toCopy) : base((Card)toCopy)
+        public PlayingCard(PlayingCard toCopy) : base(toCopy)
         {
             rank = toCopy.rank;
             suit = toCopy.suit;

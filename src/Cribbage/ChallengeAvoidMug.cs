@@ -107,7 +107,7 @@ namespace Cribbage
 						
 		public override float progress
 		{
-			get { return (float)this.mugsAvoided / (float)this.count; }
+			get { return (float)this.mugsAvoided / this.count; }
 		}
 
 		public override string progressString

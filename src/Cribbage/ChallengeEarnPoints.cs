@@ -121,7 +121,7 @@ namespace Cribbage
 
 		public override float progress
 		{
-			get { return (float)this.earnedPoints / (float)this.count; }
+			get { return (float)this.earnedPoints / this.count; }
 		}
 
 		public override string progressString

@@ -155,7 +155,7 @@ namespace Cribbage
 
 		public override float progress
 		{
-			get { return (float)this.finishCount / (float)this.count; }
+			get { return (float)this.finishCount / this.count; }
 		}
 
 		public override string progressString

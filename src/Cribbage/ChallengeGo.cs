@@ -76,7 +76,7 @@ namespace Cribbage
 
 		public override float progress
 		{
-			get { return (float)this.goCount / (float)this.count; }
+			get { return (float)this.goCount / this.count; }
 		}
 
 		public override string progressString
