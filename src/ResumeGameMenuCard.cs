@@ -25,7 +25,7 @@ public class ResumeGameMenuCard : MonoBehaviour {
 			LeagueType leagueType = LeagueManager.DifficultyToLeagueType (handicap);
 
 			// Assumes league enum values start at 10, so that value maps to prefab index 0.
-			int leagueIndex = (int) leagueType - 10;
+			int leagueIndex = (int) leagueType - (int) LeagueType.Coal;
 
 			var selectedLeague = leagueIconPrefabs[leagueIndex];
 			var newIcon = Instantiate(selectedLeague);

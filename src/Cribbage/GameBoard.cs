@@ -85,10 +85,10 @@ namespace Cribbage {
         /// </summary>
         public GameBoard(GameConfiguration config) : this() {
             properties["id"] = String.Format("{0}-{1}-{2}-{3}",
-                (int)(UnityEngine.Random.value * 2147483647),
-                (int)(UnityEngine.Random.value * 2147483647),
-                (int)(UnityEngine.Random.value * 2147483647),
-                (int)(UnityEngine.Random.value * 2147483647)
+                (int)(UnityEngine.Random.value * int.MaxValue),
+                (int)(UnityEngine.Random.value * int.MaxValue),
+                (int)(UnityEngine.Random.value * int.MaxValue),
+                (int)(UnityEngine.Random.value * int.MaxValue)
             );
 
             Hint = null;
