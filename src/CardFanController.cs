@@ -295,7 +295,7 @@ public class CardFanController : MonoBehaviour {
 		float bestArea = 0;
 		for (int i = 0; i < cardLayout.Count; i++) {
 			Rect layoutRect = cardLayout[i];
-			Rect intersection = cardRect.Union(layoutRect);
+			Rect intersection = cardRect.Intersection(layoutRect);
 			float intersectionArea = intersection.Area();
 			if (intersectionArea > bestArea) {
 				bestArea = intersectionArea;

@@ -2197,7 +2197,7 @@ IBeginDragHandler, IDragHandler, IEndDragHandler
     private Rect Intersection(Rect r1, Transform rt2)
     {
         Rect r2 = GetRectInLocalCoords(rt2);
-        return r1.Union(r2);
+        return r1.Intersection(r2);
     }
 
 }

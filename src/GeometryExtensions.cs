@@ -8,7 +8,7 @@ namespace GeometryExtensions
 		/// The part that both rects cover, as the drag code measures overlaps with it; an empty
 		/// rect when they do not overlap.
 		/// </summary>
-		public static Rect Union(this Rect r1, Rect r2)
+		public static Rect Intersection(this Rect r1, Rect r2)
 		{
 			float xMin = Mathf.Max(r1.xMin, r2.xMin);
 			float yMin = Mathf.Max(r1.yMin, r2.yMin);
