@@ -142,25 +142,25 @@ public class MugginsGameBoard : GameBoard
 	/// </summary>
 	void ApplyMugMove(MugMove move) {
 		if (move.Points > countMove.Points) {
-			int difference = countMove.TotalPoints;
-			if (move.Points == difference) {
+			int totalPoints = countMove.TotalPoints;
+			if (move.Points == totalPoints) {
 				//The player muggin the move thinks the other player missed a total of their points, so the mugger gets all the points.
 				move.Points = countMove.TotalPoints - countMove.Points;
 				
 				IncrementPlayerMugCount(move.Player);
 			}
-			else if (move.Points < difference) {
+			else if (move.Points < totalPoints) {
 				//The player muggin the move thinks the other player missed less than a total of their points.  
 				//The mugger gets the points up to the amount missed, the players current move as well as new count gets updated
 				
 				move.Points = move.Points - countMove.Points; 
-				move.PointAdjustment =  difference - move.Points;
+				move.PointAdjustment =  totalPoints - move.Points;
 				IncrementPlayerMugCount(move.Player);
 			}
 			else {
 				//The player muggin the move thinks the other player missed more than a total of their points.  
 				//The mugger gets -2 points, and the players current adjusted to the missed amount, so the normal count move scoring can complete
-				move.MugOverCount = move.Points - difference;
+				move.MugOverCount = move.Points - totalPoints;
 				
 				// An over-claim costs the mugger up to 2 points, taken from the missed points, so
 				// with 1 missed point the penalty is only -1 and with none it is 0.
