@@ -381,13 +381,13 @@ namespace Cribbage {
         /// </summary>
         public bool HasGo {
             get {
-                int state = 0;
+                int goCount = 0;
                 for (int i = 0; i < configuration.PlayerCount; i++) {
                     if (playerStates[i] == PlayerState.Go) {
-                        state++;
+                        goCount++;
                     }
                 }
-                return (state == configuration.PlayerCount - 1);
+                return (goCount == configuration.PlayerCount - 1);
             }
         }
 
@@ -1440,19 +1440,19 @@ namespace Cribbage {
             countMoves.Add(move);
 
             if (!move.Autocount) {
-                int hCount = 0;
+                int actualCount = 0;
                 if (!move.isCrib) {
-                    hCount = CountingUtilities.CountHand(null, PlayerHands[move.Player], topCard, move.Player == DealerId);
+                    actualCount = CountingUtilities.CountHand(null, PlayerHands[move.Player], topCard, move.Player == DealerId);
                 } else {
-                    hCount = CountingUtilities.CountCrib(null, CribCards, topCard, move.Player == DealerId);
+                    actualCount = CountingUtilities.CountCrib(null, CribCards, topCard, move.Player == DealerId);
                 }
 
-                if (hCount != move.Points) {
-                    move.PointAdjustment = move.Points - hCount;
+                if (actualCount != move.Points) {
+                    move.PointAdjustment = move.Points - actualCount;
 
-                    if (hCount < move.Points) {
+                    if (actualCount < move.Points) {
                         move.Penalty = 2;
-                        move.Points = hCount - move.Penalty;
+                        move.Points = actualCount - move.Penalty;
                         if (move.Points < 0) {
                             move.Penalty = Mathf.Abs(move.Points);
                             move.Points = 0;
