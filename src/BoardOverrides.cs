@@ -18,30 +18,30 @@ struct BoardOverrides
         var gameMode = board.Configuration.GameMode;
         
         // Prefixing with the game mode keeps a separate override set per mode.
-        var o  = gameMode + ":override";
-        var k1 = gameMode + ":p1";
-        var k2 = gameMode + ":p1p";
-        var k3 = gameMode + ":p2";
-        var k4 = gameMode + ":p2p";
+        var enabledKey = gameMode + ":override";
+        var p1Key = gameMode + ":p1";
+        var p1pKey = gameMode + ":p1p";
+        var p2Key = gameMode + ":p2";
+        var p2pKey = gameMode + ":p2p";
 
         return new BoardOverrides
         {
-            enabled = GetBool(o), 
-            p1 = PlayerPrefs.GetInt(k1), 
-            p1p = PlayerPrefs.GetInt(k2), 
-            p2 = PlayerPrefs.GetInt(k3), 
-            p2p = PlayerPrefs.GetInt(k4), 
+            enabled = GetBool(enabledKey), 
+            p1 = PlayerPrefs.GetInt(p1Key), 
+            p1p = PlayerPrefs.GetInt(p1pKey), 
+            p2 = PlayerPrefs.GetInt(p2Key), 
+            p2p = PlayerPrefs.GetInt(p2pKey), 
         };
     }
 
     public static void ApplyOverridesToBoard(GameBoard board) {
-        var o = OverridesForBoard(board);
+        var overrides = OverridesForBoard(board);
         // Scores stay untouched unless enabled; once enabled, unsaved score keys apply as 0.
-        if(o.enabled){
-            board.CurrentScores[0] = o.p1;
-            board.CurrentScores[1] = o.p2;
-            board.PreviousScores[0] = o.p1p;
-            board.PreviousScores[1] = o.p2p;
+        if(overrides.enabled){
+            board.CurrentScores[0] = overrides.p1;
+            board.CurrentScores[1] = overrides.p2;
+            board.PreviousScores[0] = overrides.p1p;
+            board.PreviousScores[1] = overrides.p2p;
         }
     }
 }
