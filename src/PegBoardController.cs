@@ -125,15 +125,15 @@ public class PegBoardController : MonoBehaviour
 
 			int prev = board.GetPreviousScoreForPlayer(i);
 			int cur = board.GetCurrentScoreForPlayer(i);
-			int n0 = pegIndexForScore(prev);
-			int n1 = pegIndexForScore(cur);
+			int prevIndex = pegIndexForScore(prev);
+			int curIndex = pegIndexForScore(cur);
 
-			pegs[0].transform.localPosition = positions[n0];
+			pegs[0].transform.localPosition = positions[prevIndex];
 			// Any index past the last hole, such as the score of 121, puts the peg in the winning
 			// position.
-			if(n1 < positions.Length)
+			if(curIndex < positions.Length)
 			{
-				pegs[1].transform.localPosition = positions[n1];
+				pegs[1].transform.localPosition = positions[curIndex];
 			}
 			else
 			{

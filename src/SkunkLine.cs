@@ -23,8 +23,8 @@ public class SkunkLine : MonoBehaviour
 	private void ActivateObject(Transform t)
 	{
 		offState.gameObject.SetActive(t == offState);
-		foreach(Transform t0 in onStates)
-			{ t0.gameObject.SetActive(t0 == t); }
+		foreach(Transform onState in onStates)
+			{ onState.gameObject.SetActive(onState == t); }
 	}
 
 	/// <summary>
