@@ -181,7 +181,7 @@ namespace Cribbage
         // fallback hint that steers away from totals of 5, 10, 21 and 26
         private Hint MakeDefaultHint(List<Move> moves)
         {
-            Move random = null;
+            Move pick = null;
 
             foreach (CardMove cardMove in moves)
             {
@@ -190,24 +190,24 @@ namespace Cribbage
                 // and 26 let them do it with a 5.
                 if (total != 5 && total != 10 && total != 21 && total != 26)
                 {
-                    random = cardMove;
+                    pick = cardMove;
                     break;
                 }
             }
 
-            if (random == null)
+            if (pick == null)
             {
                 // When every card lands on one of those totals, any card is picked at random.
-                random = moves[Random.Range(0, moves.Count)];
+                pick = moves[Random.Range(0, moves.Count)];
             }
 
             if (CurrentTotal == 0)
             {
-                return new Hint(Configuration.PlayerId, random, "It's usually a bad idea to start with a 5 or 10");
+                return new Hint(Configuration.PlayerId, pick, "It's usually a bad idea to start with a 5 or 10");
             }
             else
             {
-                return new Hint(Configuration.PlayerId, random, null);
+                return new Hint(Configuration.PlayerId, pick, null);
             }
         }
 
