@@ -1122,9 +1122,9 @@ public class CountingUtilities
 	public static int BestOfFourCount(CardCollection cards, PlayingCard topCard = null)
 	{
 		var combos = new List<CardCollection>();
-		var temp = CardCollection.Get();
-		BuildCombinations(cards.Copy(), temp, combos, 4, 0);
-		temp.Release();
+		var currentCombo = CardCollection.Get();
+		BuildCombinations(cards.Copy(), currentCombo, combos, 4, 0);
+		currentCombo.Release();
 		int bestCount = 0;
 		for (int i = 0; i < combos.Count; i++)
 		{
