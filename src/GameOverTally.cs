@@ -86,7 +86,7 @@ public class GameOverTally : MonoBehaviour
     }
     else
     {
-      // Starts as Rejected so a dismiss without watching still reports the offer; NotApplicable
+      // Starts as Rejected so a dismiss without watching still reports the offer; NotOffered
       // skips reporting.
       videoAdResult = VideoAdResult.Rejected;
 
