@@ -26,7 +26,7 @@ public class DiscardDialogController : DialogController
 
   public void SetPlayer (int player)
   {
-    if (player == 0)
+    if (player == Cribbage.PlayerIndex.User)
     {
       titleLabel.text = "Select two cards to\nsend to your crib";
     }

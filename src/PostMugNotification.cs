@@ -18,7 +18,7 @@ public class PostMugNotification : PersistantNotificationController
 
 		string trigName = "Trig-PlayerMug";
 
-		if(mugMove.Player == 0)
+		if(mugMove.Player == PlayerIndex.User)
 		{
 			// A local overcount takes priority over an undercount. It shows even when the penalty
 			// is 0, as long as IsOverCount is set.

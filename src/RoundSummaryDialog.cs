@@ -55,7 +55,7 @@ public class RoundSummaryDialog : ShareDialogController {
         CountMove playerHand = null;
         
 		foreach (CountMove move in board.CountMoves) {
-            if (move.Player == 0) {
+            if (move.Player == PlayerIndex.User) {
                 // Keeps the local player's highest-scoring count move, used for manual-count
                 // points.
                 if (playerHand == null || playerHand.Points < move.Points) {
@@ -98,7 +98,7 @@ public class RoundSummaryDialog : ShareDialogController {
 
         // Crib is shown only when the player owns it and it scored strictly more than the hand;
         // ties go to the hand.
-        if (!(board.CribPlayer == 0 && cribScoreLabels.Length > 0 && cribScoreLabels[0].Score > handScoreLabels[0].Score)) {
+        if (!(board.CribPlayer == PlayerIndex.User && cribScoreLabels.Length > 0 && cribScoreLabels[0].Score > handScoreLabels[0].Score)) {
             outScoredTitleLabel.text = "Your hand outscored";
             bestHandPoints = handScoreLabels[ 0 ].Score;
             winningCards = board.PlayerHands[ 0 ];

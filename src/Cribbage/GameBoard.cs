@@ -744,7 +744,7 @@ namespace Cribbage {
         /// Treats player 0 as the local user, independent of MyPlayerId.
         /// </summary>
         public bool IsMyMove(Move move) {
-            return move.Player == 0;
+            return move.Player == PlayerIndex.User;
         }
 
         public int GetPreviousScoreForPlayer(int player) {
@@ -902,7 +902,7 @@ namespace Cribbage {
         /// go to crib or hand according to isCrib.
         /// </summary>
         private void RecordPlayerScoreActions(Move move) {
-            if (move.Player != 0) {
+            if (move.Player != PlayerIndex.User) {
                 return;
             }
 
