@@ -99,7 +99,7 @@ namespace Cribbage
 		/// </summary>
 		private bool HasPlayerAvoidedMug(GameBoard board) {
 			var muggins = board as MugginsGameBoard;	
-			var mugCount = muggins.PlayerMugCount[1];
+			var mugCount = muggins.PlayerMugCount[PlayerIndex.App];
 			return mugCount == 0;
 		}
 

@@ -86,7 +86,7 @@ namespace Cribbage
 			string value = null;
 			if (challenge.parameters.TryGetValue("minPoints", out value)) {
 				int threshold = int.Parse(value);
-				return (board.CurrentScores[0] - board.CurrentScores[1] >= threshold);
+				return (board.CurrentScores[PlayerIndex.User] - board.CurrentScores[PlayerIndex.App] >= threshold);
 			}
 
 			return true;
@@ -146,7 +146,7 @@ namespace Cribbage
 
 				var muggins = board as MugginsGameBoard;	
 				var maxCount = int.Parse(value);
-				return (muggins.PlayerMugCount[0] <= maxCount);
+				return (muggins.PlayerMugCount[PlayerIndex.User] <= maxCount);
 			}
 			return true;
 		}
