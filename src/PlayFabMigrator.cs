@@ -184,11 +184,11 @@ public class PlayFabMigrator {
 	/// </summary>
 	public static void GetSessions( string paramName, Dictionary<string, object> parameters ) {
 		var sessions = new List<object>();
-		var statisticsObject = StorageManager.SessionsObject;
+		var sessionsObject = StorageManager.SessionsObject;
 		var pendingEvents = StorageManager.PendingAppEvents;
 		// SessionsObject is null when the stored sessions entry is null, which IsMigrationRequired allows.
-		if ( statisticsObject != null && statisticsObject.ContainsKey( "count" ) ) {
-			int count = Convert.ToInt32( statisticsObject["count"] );
+		if ( sessionsObject != null && sessionsObject.ContainsKey( "count" ) ) {
+			int count = Convert.ToInt32( sessionsObject["count"] );
 			if ( count > 0 ) {
 				sessions.Add( new Dictionary<string, object>() {
 									  { "date", DateTime.UtcNow.ToString( "yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff'Z'" ) },
