@@ -160,14 +160,13 @@ public class PlayFabManager : MonoBehaviour {
 	}
 
 	public static bool GetFlag( string flagName ) {
-		var flag = false;
 		if( PlayFabDataStore.userFlagQueue.ContainsKey( flagName ) ) {
 			return PlayFabDataStore.userFlagQueue[flagName];
 		}
 		if( PlayFabDataStore.userFlags.ContainsKey( flagName ) ) {
 			return PlayFabDataStore.userFlags[flagName];
 		}
-		return flag;
+		return false;
 	}
 
 	public static void SetFlag( string flagName ) {
@@ -2266,8 +2265,7 @@ public class PlayFabManager : MonoBehaviour {
 		}
 
 		RegisterForIOSPushNotificationRequest request = new RegisterForIOSPushNotificationRequest();
-		byte[] bytes = deviceToken;
-		string hex = BitConverter.ToString( bytes ).Replace( "-", string.Empty ).ToLower();
+		string hex = BitConverter.ToString( deviceToken ).Replace( "-", string.Empty ).ToLower();
 		request.DeviceToken = hex;
 
 		PlayFabClientAPI.RegisterForIOSPushNotification( request,
