@@ -10,8 +10,6 @@ using PlayFab.ClientModels;
 using Newtonsoft.Json;
 
 
-using MyClient = PlayFab.PlayFabClientAPI;
-
 public class PlayFabManager : MonoBehaviour {
 	enum State {
 		Initializing,
@@ -2249,7 +2247,7 @@ public class PlayFabManager : MonoBehaviour {
 	}
 
 	public static void GetPhotonAuthenticationToken( Action<GetPhotonAuthenticationTokenResult, PlayFabError> handler ) {
-		MyClient.GetPhotonAuthenticationToken( new GetPhotonAuthenticationTokenRequest {
+		PlayFabClientAPI.GetPhotonAuthenticationToken( new GetPhotonAuthenticationTokenRequest {
 			PhotonApplicationId = sharedManager.photonApplicationId
 		}, result => {
 			handler( result, null );
