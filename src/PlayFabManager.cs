@@ -208,10 +208,10 @@ public class PlayFabManager : MonoBehaviour {
 
 	public static int GetStatistic( string key ) {
 		var value = 0;
-		var playerValue = 0;
+		var queuedValue = 0;
 		PlayFabDataStore.statistics.TryGetValue( key, out value );
-		PlayFabDataStore.statisticsQueue.TryGetValue( key, out playerValue );
-		return value + playerValue;
+		PlayFabDataStore.statisticsQueue.TryGetValue( key, out queuedValue );
+		return value + queuedValue;
 	}
 
 	public static int GetHighScoreStatistic( string key ) {
@@ -321,10 +321,10 @@ public class PlayFabManager : MonoBehaviour {
 
 	public static string[] CompletedChallenges {
 		get {
-			var challengeCids = new List<string>();
-			challengeCids.AddRange( PlayFabDataStore.challengeQueue );
-			challengeCids.AddRange( PlayFabDataStore.completedChallenges );
-			return challengeCids.ToArray();
+			var challengeIds = new List<string>();
+			challengeIds.AddRange( PlayFabDataStore.challengeQueue );
+			challengeIds.AddRange( PlayFabDataStore.completedChallenges );
+			return challengeIds.ToArray();
 		}
 	}
 
