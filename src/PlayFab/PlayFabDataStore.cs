@@ -42,8 +42,7 @@ public static class PlayFabDataStore {
         Debug.Log("Getting default title data");
         TextAsset titleDataAsset = Resources.Load<TextAsset>("title-data");
 
-        TitleData result = new TitleData(titleDataAsset.text);
-		return result;
+        return new TitleData(titleDataAsset.text);
     }
     private static DirtyObjects dirtyObjects = new DirtyObjects();
     /// <summary>
