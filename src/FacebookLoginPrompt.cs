@@ -87,7 +87,7 @@ public class FacebookLoginPrompt : PresentableCanvas {
 			}
 		} else {
 			var fbLoginPromptResource = Resources.Load<GameObject>("Prefabs/FBLoginPrompt");
-			var fbLoginPromptGO = Instantiate(fbLoginPromptResource) as GameObject;
+			var fbLoginPromptGO = Instantiate(fbLoginPromptResource);
 			var fbLoginPrompt = fbLoginPromptGO.GetComponent<FacebookLoginPrompt>();
 			fbLoginPrompt.source = source;
 			fbLoginPrompt.completionHandler = handler;

@@ -101,7 +101,7 @@ public static class PfbHelper
 				return Result<PresentableGameObject>.Failure("could not load " + path);
 			}
 
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			GameObject go = UnityEngine.Object.Instantiate(prefab);
 			PresentableGameObject instance = go.GetComponent<PresentableGameObject>();
 			if (instance == null)
 			{
