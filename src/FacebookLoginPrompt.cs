@@ -26,11 +26,11 @@ public class FacebookLoginPrompt : PresentableCanvas {
 
 	public static DateTime LastDisplayedDate {
 		get {
-			var test = StorageManager.LocalValue("fbloginprompt-displayed");
-			if (test == null) {
-				test = DateTime.MinValue;
+			var storedDate = StorageManager.LocalValue("fbloginprompt-displayed");
+			if (storedDate == null) {
+				storedDate = DateTime.MinValue;
 			}
-			return (DateTime)test;
+			return (DateTime)storedDate;
 		}
 		// Every write also counts one more display, which lengthens the threshold.
 		set {
