@@ -10,8 +10,6 @@ using PlayFab.ClientModels;
 using Newtonsoft.Json;
 
 
-using MyClient = PlayFab.PlayFabClientAPI;
-
 public class PlayFabManager : MonoBehaviour {
 	enum State {
 		Initializing,
@@ -160,14 +158,13 @@ public class PlayFabManager : MonoBehaviour {
 	}
 
 	public static bool GetFlag( string flagName ) {
-		var flag = false;
 		if( PlayFabDataStore.userFlagQueue.ContainsKey( flagName ) ) {
 			return PlayFabDataStore.userFlagQueue[flagName];
 		}
 		if( PlayFabDataStore.userFlags.ContainsKey( flagName ) ) {
 			return PlayFabDataStore.userFlags[flagName];
 		}
-		return flag;
+		return false;
 	}
 
 	public static void SetFlag( string flagName ) {
@@ -211,10 +208,10 @@ public class PlayFabManager : MonoBehaviour {
 
 	public static int GetStatistic( string key ) {
 		var value = 0;
-		var playerValue = 0;
+		var queuedValue = 0;
 		PlayFabDataStore.statistics.TryGetValue( key, out value );
-		PlayFabDataStore.statisticsQueue.TryGetValue( key, out playerValue );
-		return value + playerValue;
+		PlayFabDataStore.statisticsQueue.TryGetValue( key, out queuedValue );
+		return value + queuedValue;
 	}
 
 	public static int GetHighScoreStatistic( string key ) {
@@ -324,10 +321,10 @@ public class PlayFabManager : MonoBehaviour {
 
 	public static string[] CompletedChallenges {
 		get {
-			var challengeCids = new List<string>();
-			challengeCids.AddRange( PlayFabDataStore.challengeQueue );
-			challengeCids.AddRange( PlayFabDataStore.completedChallenges );
-			return challengeCids.ToArray();
+			var challengeIds = new List<string>();
+			challengeIds.AddRange( PlayFabDataStore.challengeQueue );
+			challengeIds.AddRange( PlayFabDataStore.completedChallenges );
+			return challengeIds.ToArray();
 		}
 	}
 
@@ -2250,7 +2247,7 @@ public class PlayFabManager : MonoBehaviour {
 	}
 
 	public static void GetPhotonAuthenticationToken( Action<GetPhotonAuthenticationTokenResult, PlayFabError> handler ) {
-		MyClient.GetPhotonAuthenticationToken( new GetPhotonAuthenticationTokenRequest {
+		PlayFabClientAPI.GetPhotonAuthenticationToken( new GetPhotonAuthenticationTokenRequest {
 			PhotonApplicationId = sharedManager.photonApplicationId
 		}, result => {
 			handler( result, null );
@@ -2266,8 +2263,7 @@ public class PlayFabManager : MonoBehaviour {
 		}
 
 		RegisterForIOSPushNotificationRequest request = new RegisterForIOSPushNotificationRequest();
-		byte[] bytes = deviceToken;
-		string hex = BitConverter.ToString( bytes ).Replace( "-", string.Empty ).ToLower();
+		string hex = BitConverter.ToString( deviceToken ).Replace( "-", string.Empty ).ToLower();
 		request.DeviceToken = hex;
 
 		PlayFabClientAPI.RegisterForIOSPushNotification( request,
