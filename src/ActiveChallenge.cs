@@ -236,7 +236,7 @@ public abstract class ActiveChallenge
 			{
 				// The fraction of the charge still left, e.g. 7200 of 28800 s gives 0.25, so it
 				// falls as charging goes on.
-				percentComplete = (float)chargeTimeRemaining.TotalSeconds / (float)challenge.chargeTime;
+				percentComplete = (float)chargeTimeRemaining.TotalSeconds / challenge.chargeTime;
 			}
 			return percentComplete;
 		}
@@ -275,7 +275,7 @@ public abstract class ActiveChallenge
 			Perk discount = this.Perk;
 			if ( discount != null )
 			{
-				float cost = (float)originalCostToComplete;
+				float cost = originalCostToComplete;
 				cost = cost * (1f - discount.Discount);
 
 				// Rounds the discounted price up, e.g. 50 at a 0.25 discount gives 37.5, which

@@ -26,7 +26,7 @@ public class ChallengeFeedbackDialog : PresentableCanvas {
 
 		if (shouldDisplay) {
 			var challengeCompleteResource = Resources.Load<GameObject>("Prefabs/ChallengeFeedbackDialog");
-			var challengeCompleteGO = Instantiate(challengeCompleteResource) as GameObject;
+			var challengeCompleteGO = Instantiate(challengeCompleteResource);
 			var dialog = challengeCompleteGO.GetComponent<ChallengeFeedbackDialog>();
 			dialog.challengeId = challengeId;
 			dialog.completionHandler = handler;

@@ -154,7 +154,7 @@ public class ChallengeWin : ActiveChallenge {
 
     public override float progress {
         get {
-            return ((float)winCount) / ((float)count);
+            return ((float)winCount) / count;
         }
     }
 

@@ -21,7 +21,7 @@ public class DifficultyUnlockedDialog : PresentableCanvas {
 	protected void Start() {
 		// Icons are ordered from LeagueType.Coal: Coal uses index 0, the next league 1.
 		var index = (int)leagueType - (int)LeagueType.Coal;
-		var icon = (RectTransform)Instantiate(leagueIcons[index]);
+		var icon = Instantiate(leagueIcons[index]);
 		icon.SetParent(difficultyIconPlaceholder.parent, false);
 		icon.localPosition = difficultyIconPlaceholder.localPosition;
 		icon.localScale = difficultyIconPlaceholder.localScale;

@@ -142,7 +142,7 @@ public class LevelManager
 		
 		if (handler != null)
 		{
-			handler(didIncrement, (long)awardedXP);
+			handler(didIncrement, awardedXP);
 		}
 		NotificationManager.PostNotification(ExperienceUpdatedNotifiation);
 		
