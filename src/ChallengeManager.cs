@@ -91,7 +91,7 @@ public class ChallengeManager : MonoBehaviour {
 			Debug.Log(challenge.challengeId);
 		});
 
-		NotificationManager.AddObserver(ChallengeManager.ChallengeUpdatedNotification, (Notification) =>
+		NotificationManager.AddObserver(ChallengeManager.ChallengeUpdatedNotification, (n) =>
 			{
 				Save();
 			});
@@ -173,10 +173,10 @@ public class ChallengeManager : MonoBehaviour {
 	/// Definitions loaded from the "Challenges" resource, keyed by league. Random entries are
 	/// marked as templates because that flag is not in the JSON.
 	/// </summary>
-	private Dictionary<LeagueType, ChallengeGroup> s_challenges;
+	private Dictionary<LeagueType, ChallengeGroup> m_challenges;
 	private Dictionary<LeagueType, ChallengeGroup> challenges {
 		get {
-			if (s_challenges == null) {
+			if (m_challenges == null) {
 				// Load our config data
 				string path = "Challenges";
 				UnityEngine.Object challengeData = Resources.Load(path);
@@ -184,14 +184,14 @@ public class ChallengeManager : MonoBehaviour {
 				if (challengeData == null)
 					Debug.LogError("Could not load challenges");
 
-                s_challenges = JsonConvert.DeserializeObject<Dictionary<LeagueType, ChallengeGroup>>(data.text, new StringEnumConverter());
-                foreach (var type in s_challenges.Keys) {
-                    foreach (var challenge in s_challenges[type].random) {
+                m_challenges = JsonConvert.DeserializeObject<Dictionary<LeagueType, ChallengeGroup>>(data.text, new StringEnumConverter());
+                foreach (var type in m_challenges.Keys) {
+                    foreach (var challenge in m_challenges[type].random) {
                         challenge.isTemplate = true;
                     }
                 }
             }
-			return s_challenges;
+			return m_challenges;
 		}
 	}
 
@@ -235,9 +235,8 @@ public class ChallengeManager : MonoBehaviour {
 		// Random.Range with ints excludes the maximum, so every template can be picked.
 		var randomIndex = UnityEngine.Random.Range(0, challenges[type].random.Count);
 		var challengeTemplate = challenges[type].random[randomIndex];
-		var challenge1 = CreateRandomChallenge(challengeTemplate);
 
-		return challenge1;
+		return CreateRandomChallenge(challengeTemplate);
 	}
 
 	/// <summary>
