@@ -17,20 +17,20 @@ public class PerkManager : MonoBehaviour
 
 #region Public Methods
 
-    static public void UsePerk(Perk p, int coinsSpent)
+    static public void UsePerk(Perk perk, int coinsSpent)
     {
-        if (p == null)
+        if (perk == null)
         {
             return;
         }
 
-        var ap = PerkManager.ActivePerkWithId(p.id);
-        if (ap == null)
+        var activePerk = PerkManager.ActivePerkWithId(perk.id);
+        if (activePerk == null)
         {
             return;
         }
-        ap.uses++;
-        ap.coinsSpent += coinsSpent;
+        activePerk.uses++;
+        activePerk.coinsSpent += coinsSpent;
 
         sharedManager.Save();
     }
@@ -58,12 +58,12 @@ public class PerkManager : MonoBehaviour
 		// Type names with simple assembly names are stored so the reader can rebuild
 		// List<ActivePerk> without assembly version details. These settings must stay in step with
 		// the ones in the activePerks getter.
-		var s = JsonConvert.SerializeObject(activePerks, Formatting.None, new JsonSerializerSettings 
+		var json = JsonConvert.SerializeObject(activePerks, Formatting.None, new JsonSerializerSettings 
             { 
                 TypeNameHandling = TypeNameHandling.All,
                 TypeNameAssemblyFormat = FormatterAssemblyStyle.Simple
             });
-		StorageManager.SetLocalValue("perks:active", s);
+		StorageManager.SetLocalValue("perks:active", json);
 	}
 
     static public ActivePerk ActivePerkWithId(string perkId)
@@ -198,9 +198,9 @@ public class PerkManager : MonoBehaviour
 		{
 			if (s_perks == null)
 			{
-				TextAsset t = Resources.Load<TextAsset>("Perks");
+				TextAsset textAsset = Resources.Load<TextAsset>("Perks");
 
-				if (t == null)
+				if (textAsset == null)
 				{
 					Debug.LogError("Could not load perks");
 				}
@@ -208,7 +208,7 @@ public class PerkManager : MonoBehaviour
 				{
 					// StringEnumConverter allows the type field to be written as an enum name in
 					// the JSON.
-					s_perks = JsonConvert.DeserializeObject<List<Perk>> (t.text, new StringEnumConverter());
+					s_perks = JsonConvert.DeserializeObject<List<Perk>> (textAsset.text, new StringEnumConverter());
 				}
 			}
 
@@ -317,19 +317,19 @@ public class PerkManager : MonoBehaviour
 		{
 			if (this.m_activePerks == null)
 			{
-				var j = StorageManager.LocalValue ("perks:active") as string;
+				var json = StorageManager.LocalValue ("perks:active") as string;
 
-				if (j != null) 
+				if (json != null) 
 				{
 					// The type names written by Save are read back here, and ActivePerkBinder
 					// limits which ones are accepted.
-					var ap = JsonConvert.DeserializeObject (j, new JsonSerializerSettings
+					var storedPerks = JsonConvert.DeserializeObject (json, new JsonSerializerSettings
 						{
 							TypeNameHandling = TypeNameHandling.All,
 							TypeNameAssemblyFormat = FormatterAssemblyStyle.Simple,
 							Binder = new ActivePerkBinder()
 						});
-					this.m_activePerks = (List<ActivePerk>)ap;
+					this.m_activePerks = (List<ActivePerk>)storedPerks;
 				}
 				else
 				{
