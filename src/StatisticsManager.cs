@@ -35,26 +35,26 @@ public class StatisticsCollection
         }
 
         // The cast gives null if the entry is not a dictionary, and ContainsKey would then throw.
-        Dictionary<string, object> d = dict[difficultyKey] as Dictionary<string, object>;
+        Dictionary<string, object> difficultyStats = dict[difficultyKey] as Dictionary<string, object>;
         string gameModeKey = gameMode.ToString();
-        if (!d.ContainsKey(gameModeKey))
+        if (!difficultyStats.ContainsKey(gameModeKey))
         {
             return 0;
         }
 
-        Dictionary<string, object> g = d[gameModeKey] as Dictionary<string, object>;
+        Dictionary<string, object> gameModeStats = difficultyStats[gameModeKey] as Dictionary<string, object>;
         // Totals sum several keys, e.g. TotalWins = "w" + "ws" + "wds".
-        string[] statTypes = KeysForStatisticType(statType);
-        int cnt = 0;
-        foreach (string typeKey in statTypes)
+        string[] statKeys = KeysForStatisticType(statType);
+        int count = 0;
+        foreach (string typeKey in statKeys)
         {
-            if (g.ContainsKey(typeKey))
+            if (gameModeStats.ContainsKey(typeKey))
             {
-                cnt += Convert.ToInt32(g[typeKey]);
+                count += Convert.ToInt32(gameModeStats[typeKey]);
             }
         }
 
-        return cnt;
+        return count;
     }
     string[] KeysForStatisticType(StatisticType statType)
     {
