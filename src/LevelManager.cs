@@ -111,14 +111,14 @@ public class LevelManager
 	public static void AddExperience(long points, Action<bool, long> handler = null)
 	{
 		bool didIncrement = false;
-		int sub = (int)points;
+		int pointsLeft = (int)points;
 		int lv = level;
 		int awarded = awardedXP;
 		
-		while (sub > 0)
+		while (pointsLeft > 0)
 		{
 			LevelDefinition def = LevelManager.GetDefinitionForLevel(lv);
-			int change = Mathf.Min(sub, (def.xpThreshold - awarded));
+			int change = Mathf.Min(pointsLeft, (def.xpThreshold - awarded));
 			awarded += change;
 			
 			if (def.xpThreshold <= awarded)
@@ -126,7 +126,7 @@ public class LevelManager
 				if (LevelManager.IsMaxLevel)
 				{
 					awarded = def.xpThreshold;
-					sub = 0; //Exit the loop;
+					pointsLeft = 0; //Exit the loop;
 				}
 				else
 				{
@@ -136,7 +136,7 @@ public class LevelManager
 					AnalyticsManager.LogLevelUp(lv);
 				}
 			}
-			sub -= change;
+			pointsLeft -= change;
 		}
 		PlayFabManager.UpdateExperience(lv, awarded);
 		
@@ -156,8 +156,8 @@ public class LevelManager
 	public static void RemoveExperience(int points)
 	{
 		// Clamped at 0; removing experience never lowers the level.
-		int sub = Mathf.Max(0, awardedXP - points);
-		PlayFabManager.UpdateExperience(level, sub);
+		int remainingXP = Mathf.Max(0, awardedXP - points);
+		PlayFabManager.UpdateExperience(level, remainingXP);
 		NotificationManager.PostNotification(ExperienceUpdatedNotifiation);
 	}
 	
