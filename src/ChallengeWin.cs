@@ -86,9 +86,9 @@ public class ChallengeWin : ActiveChallenge {
     /// margin of 21. The value must parse as an int or int.Parse throws.
     /// </summary>
     bool IsValidPointThreshold(GameBoard board) {
-        string temp = null;
-        if (challenge.parameters.TryGetValue("minPoints", out temp)) {
-            int minPoints = int.Parse(temp);
+        string value = null;
+        if (challenge.parameters.TryGetValue("minPoints", out value)) {
+            int minPoints = int.Parse(value);
             return board.CurrentScores[PlayerIndex.User] - board.CurrentScores[PlayerIndex.App] >= minPoints;
         }
         return true;
@@ -99,9 +99,9 @@ public class ChallengeWin : ActiveChallenge {
     /// qualifies.
     /// </summary>
     bool IsValidDuration(GameBoard board) {
-        string temp = null;
-        if (challenge.parameters.TryGetValue("maxDuration", out temp)) {
-            int maxDuration = int.Parse(temp);
+        string value = null;
+        if (challenge.parameters.TryGetValue("maxDuration", out value)) {
+            int maxDuration = int.Parse(value);
             return board.ElapsedTime <= maxDuration;
         }
         return true;
@@ -112,9 +112,9 @@ public class ChallengeWin : ActiveChallenge {
     /// hands still qualifies.
     /// </summary>
     bool IsValidHandCount(GameBoard board) {
-        string temp = null;
-        if (challenge.parameters.TryGetValue("maxHands", out temp)) {
-            int maxHands = int.Parse(temp);
+        string value = null;
+        if (challenge.parameters.TryGetValue("maxHands", out value)) {
+            int maxHands = int.Parse(value);
             return board.CurrentRound <= maxHands;
         }
         return true;
@@ -125,13 +125,13 @@ public class ChallengeWin : ActiveChallenge {
     /// fails every game.
     /// </summary>
     bool IsValidTarget(GameBoard board) {
-        string temp = null;
-        if (challenge.parameters.TryGetValue("target", out temp)) {
-            if (temp == "skunk") {
+        string value = null;
+        if (challenge.parameters.TryGetValue("target", out value)) {
+            if (value == "skunk") {
                 if (board.IsSkunk || board.IsDoubleSkunk)
                     return true;
             }
-            if (temp == "doubleSkunk" && board.IsDoubleSkunk) {
+            if (value == "doubleSkunk" && board.IsDoubleSkunk) {
                 return true;
             }
             return false;
@@ -143,10 +143,10 @@ public class ChallengeWin : ActiveChallenge {
     /// Applies only in Muggins mode, where the user may have been mugged at most mugCount times.
     /// </summary>
     bool IsValidMugCount(GameBoard board) {
-        string temp = null;
-        if (board.Configuration.GameMode == GameMode.Muggins && challenge.parameters.TryGetValue("mugCount", out temp)) {
+        string value = null;
+        if (board.Configuration.GameMode == GameMode.Muggins && challenge.parameters.TryGetValue("mugCount", out value)) {
             MugginsGameBoard mugBoard = board as MugginsGameBoard;
-            int maxMugs = int.Parse(temp);
+            int maxMugs = int.Parse(value);
             return mugBoard.PlayerMugCount[PlayerIndex.User] <= maxMugs;
         }
         return true;
