@@ -225,7 +225,7 @@ public class LeagueManager : MonoBehaviour
 		{
 			difficulty -= 1;
 		}
-		return (LeagueType)(10 + difficulty);
+		return LeagueType.Coal + difficulty;
 	}
 	
 	public static int LeagueTypeToDifficulty(LeagueType lt)
@@ -233,7 +233,7 @@ public class LeagueManager : MonoBehaviour
 		int numVal = (int)lt;
 		// Values below 10 give value minus one, e.g. 5 gives 4; values from 10 up give value minus
 		// 9, e.g. 12 gives 3, the difficulty that DifficultyToLeagueType turns into 12.
-		if (numVal < 10)
+		if (numVal < (int)LeagueType.Coal)
 		{
 			return numVal-1;
 		}
