@@ -145,11 +145,11 @@ public class LeagueManager : MonoBehaviour
 	/// </summary>
 	public static void Reset()
 	{
-		string id1 = LeagueManager.leagueDefinitions.leagues[0].id;
-		string id2 = FindNextLeagueId(id1);
+		string firstLeagueId = LeagueManager.leagueDefinitions.leagues[0].id;
+		string secondLeagueId = FindNextLeagueId(firstLeagueId);
 		
 
-		PlayFabManager.LeagueReset(id1, id2);
+		PlayFabManager.LeagueReset(firstLeagueId, secondLeagueId);
 		
 		NotificationManager.PostNotification(sharedManager, LeagueProgressUpdated, new LeagueProgressNotification(Info.current.type, Info.medalCount, MedalsRemaining));
 		
