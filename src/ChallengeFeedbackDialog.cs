@@ -14,20 +14,20 @@ public class ChallengeFeedbackDialog : PresentableCanvas {
 	/// </summary>
 	public static void Show(string challengeId, Action handler = null) {
 		var shouldDisplay = false;
-		var v = UnityEngine.Random.Range(0f, 1f);
+		var roll = UnityEngine.Random.Range(0f, 1f);
 
 		if (forceDisplay) {
 			shouldDisplay = true;
 		} else if (DidDisplayLastTime) {
 			DidDisplayLastTime = false;
-		} else if (DismissCount < 3 && challengeId != null && v <= 0.3f) {
+		} else if (DismissCount < 3 && challengeId != null && roll <= 0.3f) {
 			shouldDisplay = true;
 		}
 
 		if (shouldDisplay) {
-			var challengeCompleteResource = Resources.Load<GameObject>("Prefabs/ChallengeFeedbackDialog");
-			var challengeCompleteGO = Instantiate(challengeCompleteResource);
-			var dialog = challengeCompleteGO.GetComponent<ChallengeFeedbackDialog>();
+			var dialogResource = Resources.Load<GameObject>("Prefabs/ChallengeFeedbackDialog");
+			var dialogObject = Instantiate(dialogResource);
+			var dialog = dialogObject.GetComponent<ChallengeFeedbackDialog>();
 			dialog.challengeId = challengeId;
 			dialog.completionHandler = handler;
 			DidDisplayLastTime = true;
