@@ -15,9 +15,9 @@ public class CollectRewardCanvas : PresentableCanvas
 
     public static void Show(Reward reward, Action handler = null)
     {
-        var cv = LoadPrefab<CollectRewardCanvas>("Prefabs/Dialogs/CollectRewardCanvas");
-        cv.reward = reward;
-        cv.completionHandler = handler;
+        var canvas = LoadPrefab<CollectRewardCanvas>("Prefabs/Dialogs/CollectRewardCanvas");
+        canvas.reward = reward;
+        canvas.completionHandler = handler;
     }
 
 	private void Start()
