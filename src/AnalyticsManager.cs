@@ -68,8 +68,8 @@ public class AnalyticsManager : MonoBehaviour
 		// The sender is cast with "as", so a sender of another type reaches
 		// Log_Challenges_Completed as null; the resulting exception is caught and logged inside
 		// SafeInvoke.
-		NotificationManager.AddObserver("ChallengeCompleted",c => {
-			var challenge = c.sender as ActiveChallenge;
+		NotificationManager.AddObserver("ChallengeCompleted",n => {
+			var challenge = n.sender as ActiveChallenge;
 			Log_Challenges_Completed(challenge);
 		});
 		
@@ -154,13 +154,13 @@ public class AnalyticsManager : MonoBehaviour
 		});
 	}
 	
-	public static void Log_Challenges_Completed(ActiveChallenge c)
+	public static void Log_Challenges_Completed(ActiveChallenge challenge)
 	{
 		SafeInvoke(() => {
-			var cleanId = CleanChallengeId(c.challengeId);
+			var cleanId = CleanChallengeId(challenge.challengeId);
 			
-			var cd = Parameters("id",cleanId);
-			FacebookManager.LogAppEvent("Challenge_Complete",c.gameCount,cd);
+			var parameters = Parameters("id",cleanId);
+			FacebookManager.LogAppEvent("Challenge_Complete",challenge.gameCount,parameters);
 		});
 	}
 	
@@ -205,8 +205,8 @@ public class AnalyticsManager : MonoBehaviour
 	public static void Log_GoldenHand_Selected(bool used)
 	{
 		SafeInvoke(() => {
-			var patameters = Parameters("Action", used ? "used" : "dismissed");
-			FacebookManager.LogAppEvent("GoldenHand_Selected", 1f, patameters);
+			var parameters = Parameters("Action", used ? "used" : "dismissed");
+			FacebookManager.LogAppEvent("GoldenHand_Selected", 1f, parameters);
 		});
 	}
 	
@@ -396,9 +396,9 @@ public class AnalyticsManager : MonoBehaviour
 	
 	public static void Log_Offer_TimedXPBoostResult(bool accepted)
 	{
-		var paramsAI = Parameters("Action", accepted ? "Accepted" : "Declined");
+		var parameters = Parameters("Action", accepted ? "Accepted" : "Declined");
 		SafeInvoke(() => {
-			FacebookManager.LogAppEvent("Offer_TimedXPBoost",1f,paramsAI);
+			FacebookManager.LogAppEvent("Offer_TimedXPBoost",1f,parameters);
 		});
 	}
 
