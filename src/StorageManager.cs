@@ -293,8 +293,7 @@ public class StorageManager : MonoBehaviour
             TypeNameHandling = TypeNameHandling.All,
             TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
         };
-        string json = JsonConvert.SerializeObject (o, Formatting.None, settings);        
-        return json;
+        return JsonConvert.SerializeObject (o, Formatting.None, settings);
     }
 
     public static T ObjectFromJson<T>(string json) {
@@ -310,8 +309,7 @@ public class StorageManager : MonoBehaviour
                 TypeNameHandling = TypeNameHandling.All,
                 TypeNameAssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple
             };
-            T result = JsonConvert.DeserializeObject<T>(json, settings);
-            return result;
+            return JsonConvert.DeserializeObject<T>(json, settings);
         }
         catch(Exception e) {
             Debug.LogException (e);
@@ -391,10 +389,9 @@ public class StorageManager : MonoBehaviour
     }
 
     private T ObjectFromBase64<T>(string base64) {
-        byte[] inputFile = Convert.FromBase64String (base64);
-        string json = Encoding.UTF8.GetString(inputFile);
-        T deserializedObject = ObjectFromJson<T>(json);
-        return deserializedObject;
+        byte[] bytes = Convert.FromBase64String (base64);
+        string json = Encoding.UTF8.GetString(bytes);
+        return ObjectFromJson<T>(json);
     }
 
     private GameBoard BoardFromJson(string json) {
@@ -420,8 +417,8 @@ public class StorageManager : MonoBehaviour
         GameBoard result = null;
         if (data != null) {
             try {
-                string binaryString = Encoding.UTF8.GetString(data);
-                result = BoardFromBase64(binaryString);
+                string base64 = Encoding.UTF8.GetString(data);
+                result = BoardFromBase64(base64);
             }
             catch(Exception e) {
                 Debug.LogWarning ("BoardFromData:Failed to deserialize board: " + e.ToString ());
