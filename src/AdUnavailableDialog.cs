@@ -6,9 +6,9 @@ public class AdUnavailableDialog : PresentableCanvas
 
 	public static void Show(Action handler = null)
 	{
-		// Uses its own prefab path; a missing prefab leaves fp null and the assignment fails.
-		var fp = LoadPrefab<AdUnavailableDialog>("Prefabs/AdUnavailable");
-		fp.completionHandler = handler;
+		// Uses its own prefab path; a missing prefab leaves dialog null and the assignment fails.
+		var dialog = LoadPrefab<AdUnavailableDialog>("Prefabs/AdUnavailable");
+		dialog.completionHandler = handler;
 	}
 
 	/// <summary>
