@@ -12,7 +12,7 @@ public class TriggerAnimationOnNotification : MonoBehaviour
     void Start()
     {
         // The animator is looked up per notification; RequireComponent ensures it exists.
-        NotificationManager.AddObserver(notificationName, delegate(Notification Notification)
+        NotificationManager.AddObserver(notificationName, delegate(Notification notification)
         {
             GetComponent<Animator>().SetTrigger(triggerName);
         });
