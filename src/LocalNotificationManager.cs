@@ -192,8 +192,8 @@ public class LocalNotificationManager : MonoBehaviour
 			int i = 0;
 			for (; i < chargingChallenges.Count; i++) // register 2 per charging challenge
 			{
-				ActiveChallenge ac = chargingChallenges[i];
-				System.DateTime date = ac.availableTimeStamp;
+				ActiveChallenge challenge = chargingChallenges[i];
+				System.DateTime date = challenge.availableTimeStamp;
 				string title = "Challenges are Ready!";
 				string msg = "Come on in, your next challenge is ready!";
 				string ticker = "Ultimate Cribbage has a Challenge Ready for you!";
@@ -201,7 +201,7 @@ public class LocalNotificationManager : MonoBehaviour
 
 				// Second nudge 38 hours after the ready time, e.g. ready at 09:00 means 23:00 the
 				// following day.
-				date = ac.availableTimeStamp + new System.TimeSpan(38, 0, 0);
+				date = challenge.availableTimeStamp + new System.TimeSpan(38, 0, 0);
 				title = "Challenges are Ready!";
 				msg = "Quit slacking! You've got a challenge to complete!";
 				ticker = "Ultimate Cribbage has a Challenge Ready for you!";
