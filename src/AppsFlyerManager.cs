@@ -16,7 +16,7 @@ public class AppsFlyerManager : MonoBehaviour {
 	static AppsFlyerImpl s_sharedManager = null;
 	private static AppsFlyerImpl sharedManager {
 		get {
-			// Created on first use; the shown code always picks the Android implementation.
+			// Created on first use; it is always the Android implementation.
 			if(s_sharedManager == null) {
 				s_sharedManager = new AppsFlyerAndroid();
 			}
