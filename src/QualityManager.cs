@@ -109,7 +109,7 @@ public class QualityManager : MonoBehaviour
 
         Screen.SetResolution(currentResolution.width, currentResolution.height, true, 30);
 
-        var ratio = (float)currentResolution.width / (float)Screen.width;
+        var ratio = (float)currentResolution.width / Screen.width;
         Debug.Log("Resolution: " + ratio);
 
         // After a resolution drop, quality resets to the middle level so the higher pixel cost is
