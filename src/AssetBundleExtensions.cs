@@ -11,11 +11,11 @@ public static class AssetBundleExtensions
     string path = null;
     if (name != null)
     {
-      foreach (var loc in assetBundle.GetAllAssetNames())
+      foreach (var assetName in assetBundle.GetAllAssetNames())
       {
-        if (loc.IndexOf (name, System.StringComparison.InvariantCultureIgnoreCase) > -1)
+        if (assetName.IndexOf (name, System.StringComparison.InvariantCultureIgnoreCase) > -1)
         {
-          path = loc;
+          path = assetName;
           break;
         }
       }
@@ -25,7 +25,7 @@ public static class AssetBundleExtensions
 
   public static bool HasAsset (this AssetBundle assetBundle, string name)
   {
-    var loc = assetBundle.FindAssetPath (name);
-    return loc != null;
+    var path = assetBundle.FindAssetPath (name);
+    return path != null;
   }
 }
