@@ -41,7 +41,7 @@ public class WebView {
 		{
 		}
 
-		public override void SetVisibility (bool v)
+		public override void SetVisibility (bool visible)
 		{
 		}
 
@@ -76,9 +76,9 @@ public class WebView {
 			webView.Call("SetMargins", left, top, right, bottom);
 		}
 
-		public override void SetVisibility (bool v)
+		public override void SetVisibility (bool visible)
 		{
-			webView.Call("SetVisibility", v);
+			webView.Call("SetVisibility", visible);
 		}
 
 		protected override void LoadRequestInternal (WebViewRequest request)
@@ -149,20 +149,20 @@ public class WebViewRequest {
 
 
 	public static WebViewRequest GetRequest(string url) {
-		var r = new WebViewRequest();
-		r.requestType = RequestType.GET;
-		r.url = url;
-		return r;
+		var request = new WebViewRequest();
+		request.requestType = RequestType.GET;
+		request.url = url;
+		return request;
 	}
 
 	public static WebViewRequest PostRequest(string url, Dictionary<string,string> postData) {
-		var r = new WebViewRequest();
-		r.requestType = RequestType.POST;
-		r.url = url;
+		var request = new WebViewRequest();
+		request.requestType = RequestType.POST;
+		request.url = url;
 
 		Debug.Log(JsonConvert.SerializeObject(postData));
 
-		r.postParams = postData;
+		request.postParams = postData;
 		var sb = new StringBuilder();
 		foreach (var key in postData.Keys) {
 			if(sb.Length != 0) {
@@ -173,9 +173,9 @@ public class WebViewRequest {
 			sb.AppendFormat("{0}={1}",key,postData[key]);
 		}
 
-		r.postData = sb.ToString();
+		request.postData = sb.ToString();
 
-		Debug.Log ("WebViewRequest.postData: " + r.postData);
-		return r;
+		Debug.Log ("WebViewRequest.postData: " + request.postData);
+		return request;
 	}
 }

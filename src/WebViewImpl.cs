@@ -13,7 +13,7 @@ public abstract class WebViewImpl : MonoBehaviour {
 	public abstract void InitInternal();
 	public abstract void SetCenterPositionWithScale(Vector2 center, Vector2 scale);
 	public abstract void SetMargins(int left, int top, int right, int bottom);
-	public abstract void SetVisibility(bool v);
+	public abstract void SetVisibility(bool visible);
 	public abstract void EvaluateJS(string js);
 	protected abstract void LoadRequestInternal(WebViewRequest request);
 
