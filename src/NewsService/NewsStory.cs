@@ -279,7 +279,7 @@ public class StoryCache
 			storyStat ["views"] = new List<string>();
 		}
 
-		var views = storyStat ["views"] as List<string>;
+		var views = storyStat ["views"];
 		views.Add (TimeStamp);
 		Save ();
 	}
@@ -294,7 +294,7 @@ public class StoryCache
 			storyStat ["clicks"] = new List<string>();
 		}
 
-		var clicks = storyStat ["clicks"] as List<string>;
+		var clicks = storyStat ["clicks"];
 		clicks.Add (TimeStamp);
 		Save ();
 	}
