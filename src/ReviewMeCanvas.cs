@@ -28,7 +28,7 @@ public class ReviewMeCanvas : PresentableCanvas
 	public static void Show( Action<ReviewResult> handler = null )
 	{
 		var prefab = Resources.Load<GameObject>("Prefabs/Dialogs/ReviewMeCanvas");
-		var go = GameObject.Instantiate(prefab) as GameObject;
+		var go = GameObject.Instantiate(prefab);
 
 		var reviewDialog = go.GetComponent<ReviewMeCanvas>();
 		reviewDialog.completionHandler = handler;
