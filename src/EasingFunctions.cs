@@ -93,16 +93,16 @@ public class EasingFunctions
         float uuu = uu * u;
         float tttt = tt * tt;
         float uuuu = uu * uu;
-        float tttu = ttt * tt;
-        float uuut = uuu * uu;
-        float ttuu = ttt * ttt;
-        float uuuu2 = uuu * uuu;
-        float tttuu2 = ttt * tt * tt;
+        float t5 = ttt * tt;
+        float u5 = uuu * uu;
+        float t6 = ttt * ttt;
+        float u6 = uuu * uuu;
+        float t7 = ttt * tt * tt;
 
         // Degree-7 Bernstein terms with binomial weights 1, 7, 21, 35, 35, 21, 7, 1; the end
         // points are fixed at 0 and 1.
-        return (7 * B) * uuuu2 * t + (21 * C) * uuut * tt + (35 * D) * uuuu * ttt +
-            (35 * E) * uuu * tttt + (21 * F) * uu * tttu + (7 * G) * u * ttuu + tttuu2;
+        return (7 * B) * u6 * t + (21 * C) * u5 * tt + (35 * D) * uuuu * ttt +
+            (35 * E) * uuu * tttt + (21 * F) * uu * t5 + (7 * G) * u * t6 + t7;
     }
 
     public static float BounceEaseOut(float t)
