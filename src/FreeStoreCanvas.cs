@@ -123,16 +123,15 @@ public class FreeStoreCanvas : PresentableCanvas
         }
         else
         {
-            // Despite the name this holds the hours remaining; under 2 means tier 1, under 4 tier
-            // 2, otherwise tier 3.
-            double elapsedHours = perk.HoursRemaining;
-            if (elapsedHours < 2)
+            // Under 2 hours remaining means tier 1, under 4 tier 2, otherwise tier 3.
+            double hoursRemaining = perk.HoursRemaining;
+            if (hoursRemaining < 2)
             {
                 xpBonusButtons[0].state = FreeButton.State.Activated;
                 xpBonusButtons[1].state = FreeButton.State.Available;
                 xpBonusButtons[2].state = FreeButton.State.Unavailable;
             }
-            else if (elapsedHours < 4)
+            else if (hoursRemaining < 4)
             {
                 xpBonusButtons[0].state = FreeButton.State.Disabled;
                 xpBonusButtons[1].state = FreeButton.State.Activated;
