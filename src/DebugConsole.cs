@@ -113,7 +113,7 @@ public class DebugConsole : PresentableCanvas
     void SendEventGameOver(GameMode gameMode, GameResult result)
     {
         // Read before the fake game ends, because ending and posting may replace the saved game.
-        var gameBoard = AppManager.SavedGame;
+        var savedGame = AppManager.SavedGame;
 
         var config = new GameConfiguration(gameMode);
         GameBoard board = GameBoard.BoardWithConfiguration(config);
@@ -146,9 +146,9 @@ public class DebugConsole : PresentableCanvas
 
         GameNotificationMove.PostNotification(this, board);
 
-        if (gameBoard != null)
+        if (savedGame != null)
         {
-            AppManager.SaveGame(gameBoard);
+            AppManager.SaveGame(savedGame);
         }
     }
 
