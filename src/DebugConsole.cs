@@ -121,23 +121,23 @@ public class DebugConsole : PresentableCanvas
         switch (result)
         {
             case GameResult.Lose:
-                // Index 0 is the local player; 121 is the winning total in every case below.
-                board.CurrentScores[0] = 100;
-                board.CurrentScores[1] = 121;
+                // 121 is the winning total in every case below.
+                board.CurrentScores[PlayerIndex.User] = 100;
+                board.CurrentScores[PlayerIndex.App] = 121;
                 break;
             case GameResult.Win:
-                board.CurrentScores[0] = 121;
-                board.CurrentScores[1] = 100;
+                board.CurrentScores[PlayerIndex.User] = 121;
+                board.CurrentScores[PlayerIndex.App] = 100;
                 break;
             case GameResult.WinSkunk:
-                board.CurrentScores[0] = 121;
+                board.CurrentScores[PlayerIndex.User] = 121;
                 // 89 and 59 keep the loser below the skunk and double-skunk lines used by these
                 // results.
-                board.CurrentScores[1] = 89;
+                board.CurrentScores[PlayerIndex.App] = 89;
                 break;
             case GameResult.WinDoubleSkunk:
-                board.CurrentScores[0] = 121;
-                board.CurrentScores[1] = 59;
+                board.CurrentScores[PlayerIndex.User] = 121;
+                board.CurrentScores[PlayerIndex.App] = 59;
                 break;
         }
 
@@ -162,7 +162,7 @@ public class DebugConsole : PresentableCanvas
         board.UpdateStage(GameStage.PlayCards);
 
         var move = new CardMove();
-        move.Player = 0;
+        move.Player = PlayerIndex.User;
         move.Points = points;
 
         GameNotificationMove.PostNotification(this, board, move);
@@ -188,7 +188,7 @@ public class DebugConsole : PresentableCanvas
 
         var move = new CountMove();
         move.isCrib = !hand;
-        move.Player = 0;
+        move.Player = PlayerIndex.User;
         move.Points = points;
 
         GameNotificationMove.PostNotification(this, board, move);
@@ -220,7 +220,7 @@ public class DebugConsole : PresentableCanvas
 
         var move = new GoMove();
         // Player 1 says go, so the go point is credited to the opponent.
-        move.Player = 1;
+        move.Player = PlayerIndex.App;
 
         GameNotificationMove.PostNotification(this, board, move);
     }
@@ -245,17 +245,17 @@ public class DebugConsole : PresentableCanvas
         if (target == Target.Play)
         {
             board.UpdateStage(GameStage.PlayCards);
-            move = new CardMove(){ Points = 2, Player = 0 };
+            move = new CardMove(){ Points = 2, Player = PlayerIndex.User };
         }
         else if (target == Target.Crib)
         {
             board.UpdateStage(GameStage.CountCrib);
-            move = new CountMove(){ Points = 2, Player = 0, isCrib = true };
+            move = new CountMove(){ Points = 2, Player = PlayerIndex.User, isCrib = true };
         }
         else if ( target == Target.Hand)
         {
             board.UpdateStage(GameStage.CountCards);
-            move = new CountMove(){ Points = 2, Player = 0, isCrib = false };
+            move = new CountMove(){ Points = 2, Player = PlayerIndex.User, isCrib = false };
         }
 
         var explanation = new ExplanationMove();
@@ -275,7 +275,7 @@ public class DebugConsole : PresentableCanvas
 
         var move = new CardMove();
         move.Points = 6;
-        move.Player = 0;
+        move.Player = PlayerIndex.User;
 
         var explanation = new ExplanationMove();
         explanation.Points = 6;
@@ -295,7 +295,7 @@ public class DebugConsole : PresentableCanvas
 
         var move = new CardMove();
         move.Points = 2;
-        move.Player = 0;
+        move.Player = PlayerIndex.User;
 
         var explanation = new ExplanationMove();
         explanation.Points = 2;
@@ -338,17 +338,17 @@ public class DebugConsole : PresentableCanvas
         if (target == Target.Play)
         {
             board.UpdateStage(GameStage.PlayCards);
-            move = new CardMove(){ Points = 2, Player = 0 };
+            move = new CardMove(){ Points = 2, Player = PlayerIndex.User };
         }
         else if ( target == Target.Hand)
         {
             board.UpdateStage(GameStage.CountCards);
-            move = new CountMove(){ Points = 2, Player = 0, isCrib = false };
+            move = new CountMove(){ Points = 2, Player = PlayerIndex.User, isCrib = false };
         }
         else if (target == Target.Crib)
         {
             board.UpdateStage(GameStage.CountCrib);
-            move = new CountMove(){ Points = 2, Player = 0, isCrib = true };
+            move = new CountMove(){ Points = 2, Player = PlayerIndex.User, isCrib = true };
         }
 
         var explanation = new ExplanationMove();
@@ -369,7 +369,7 @@ public class DebugConsole : PresentableCanvas
 
         var move = new CardMove();
         move.Points = 2;
-        move.Player = 0;
+        move.Player = PlayerIndex.User;
 
         var explanation = new ExplanationMove();
         explanation.Points = 2;
@@ -463,22 +463,22 @@ public class DebugConsole : PresentableCanvas
 
     public void SendEventMugPointsMuggins()
     {
-        SendEventMugMove(0, 5, true);
+        SendEventMugMove(PlayerIndex.User, 5, true);
     }
 
     public void SendEventMugCribPointsMuggins()
     {
-        SendEventMugMove(0, 5, false);
+        SendEventMugMove(PlayerIndex.User, 5, false);
     }
 
     public void SendEventMuggedPointsMuggins()
     {
-        SendEventMugMove(1, 5, true);
+        SendEventMugMove(PlayerIndex.App, 5, true);
     }
 
     public void SendEventMuggedCribPointsMuggins()
     {
-        SendEventMugMove(1, 5, false);
+        SendEventMugMove(PlayerIndex.App, 5, false);
     }
 
     public void SendEventGoClassic()

@@ -52,9 +52,9 @@ public class SidebarController : MonoBehaviour
 	public void UserSelectedForfeit()
 	{
 		GameBoard gameBoard = AppController.ActiveGame();
-		// The forfeit is recorded with winner 1, then the game is ended and the saved game cleared
-		// before exit.
-		gameBoard.ForfeitGameWithWinner(1);
+		// The forfeit is recorded with the app as winner, then the game is ended and the saved game
+		// cleared before exit.
+		gameBoard.ForfeitGameWithWinner(PlayerIndex.App);
 		gameBoard.EndGame();
 		GameNotificationMove.PostNotification(this, AppController.ActiveGame());
 		// Saving null removes the saved game so a forfeited game cannot be resumed.
