@@ -118,7 +118,7 @@ public class MainMenuCard : MonoBehaviour
         {
             Destroy(card.gameObject);
         }
-        card = (RectTransform) Instantiate(prefab);
+        card = Instantiate(prefab);
         card.GetComponent<GameModeButton>().gameMode = gameMode;
         card.SetParent(transform, false);
         card.localPosition = Vector3.zero;

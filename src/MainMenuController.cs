@@ -195,7 +195,7 @@ public class MainMenuController : MonoBehaviour
 
     void LoadGameMode(GameMode gameMode)
     {
-        RectTransform mainMenuCard = (RectTransform)Instantiate(mainMenuCardPrefab);
+        RectTransform mainMenuCard = Instantiate(mainMenuCardPrefab);
         MainMenuCard menuCardController = mainMenuCard.GetComponent<MainMenuCard>();
         menuCardController.gameMode = gameMode;
 

@@ -23,7 +23,7 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 
 	public static void Show(CatalogItem item, Action<bool> handler) {
 		var dialogResource = Resources.Load<GameObject>("Prefabs/PurchaseConfirmationDialog");
-		var dialogGO = Instantiate(dialogResource) as GameObject;
+		var dialogGO = Instantiate(dialogResource);
 		var dialog = dialogGO.GetComponent<PurchaseConfirmationDialog>();
 		dialog.completionHandler = handler;
 		dialog.item = item;
@@ -81,7 +81,7 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 
 		// The new icon takes over the placeholder's parent, position, scale and rotation, then
 		// replaces it.
-		var newIcon = Instantiate(iconPrefab) as RectTransform;
+		var newIcon = Instantiate(iconPrefab);
 		newIcon.SetParent(iconPlaceholder.parent, false);
 		newIcon.localPosition = iconPlaceholder.localPosition;
 		newIcon.localScale = iconPlaceholder.localScale;

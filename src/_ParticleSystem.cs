@@ -131,7 +131,7 @@ public class _ParticleSystem : MonoBehaviour
 		for(int i = 0 ; i < _total ; i++)
 		{
 			// This position is replaced when the particle's Start runs ResetParticle.
-			GameObject _agent = Instantiate(_ParticleObject, GetNewOrigin(),Quaternion.identity) as GameObject;
+			GameObject _agent = Instantiate(_ParticleObject, GetNewOrigin(),Quaternion.identity);
 			_script													= _agent.GetComponent < _Particle > ();
 			_script._randomalpha									= _RandomAlpha;
 			_script._speed											= _Speed;

@@ -22,7 +22,7 @@ namespace UnityEngine.UI
 			{
 				// Scales the outline by the font size best-fit actually used against the maximum
 				// size minus one, e.g. 19/(21-1) gives 0.95.
-				scale = (float)text.cachedTextGenerator.fontSizeUsedForBestFit / ((float)(text.resizeTextMaxSize - 1));
+				scale = (float)text.cachedTextGenerator.fontSizeUsedForBestFit / (text.resizeTextMaxSize - 1);
 			}
 
 			int start = 0;
