@@ -127,9 +127,7 @@ public class StoreItemButton : MonoBehaviour
 
     public virtual void PurchaseProduct()
     {
-        string theSource = source;
-
-        PurchaseProduct(theSource, "StoreButton");
+        PurchaseProduct(source, "StoreButton");
     }
 
     void OnDestroy()

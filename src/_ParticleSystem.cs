@@ -61,8 +61,7 @@ public class _ParticleSystem : MonoBehaviour
 	/// Returns -1 or +1 with equal odds.
 	/// </summary>
 	public int FlipFlop(){
-		int _switch = Random.Range (0, 2) * 2 - 1;
-		return _switch;
+		return Random.Range (0, 2) * 2 - 1;
 	}
 
 	void OnDisable()
