@@ -10,11 +10,9 @@ public class SpecialOfferController : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        Transform specialOfferControllerTransform = null;
-
-        specialOfferControllerTransform = Instantiate(specialOffer);
-        specialOfferControllerTransform.SetParent(this.transform, false);
-        specialOfferControllerTransform.SetAsFirstSibling();
+        Transform offer = Instantiate(specialOffer);
+        offer.SetParent(this.transform, false);
+        offer.SetAsFirstSibling();
 
     }
 }
