@@ -7,14 +7,14 @@ public class SortParticlesBehindParent : MonoBehaviour {
     void Start() {
         var mySortRenderer = GetComponent<ParticleSystemRenderer>();
         // Uses the parent Image's canvas to find the sorting layer and order.
-        var myCanvas = this.GetComponentInParent<Image>();
+        var parentImage = this.GetComponentInParent<Image>();
 
-		if (myCanvas != null) {
+		if (parentImage != null) {
 			//Sort my layer to the same layer as the parent
-	        mySortRenderer.sortingLayerName = myCanvas.canvas.sortingLayerName;
+	        mySortRenderer.sortingLayerName = parentImage.canvas.sortingLayerName;
 
-			//Sort my order to just in front of the parent
-	        mySortRenderer.sortingOrder = myCanvas.canvas.sortingOrder - 1;
+			//Sort my order to just behind the parent
+	        mySortRenderer.sortingOrder = parentImage.canvas.sortingOrder - 1;
 		}
     }
 }
