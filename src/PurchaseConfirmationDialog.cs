@@ -36,9 +36,9 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 		RectTransform icon = null;
 		LeagueType league = PurchaseManager.GetLeagueType(item);
 		for (int i = 0; i < leaguePrefabs.Length; i++) {
-			var lp = leaguePrefabs[i];
-			if (lp.league == league) {
-				icon = lp.prefab;
+			var leaguePrefab = leaguePrefabs[i];
+			if (leaguePrefab.league == league) {
+				icon = leaguePrefab.prefab;
 				break;
 			}
 		}
@@ -53,9 +53,9 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 		GameMode gameMode = PurchaseManager.GetGameMode(item);
 		RectTransform icon = null;
 		for (int i = 0; i < gameModePrefabs.Length; i++) {
-			var prefab = gameModePrefabs[i];
-			if (prefab.gameMode == gameMode) {
-				icon = prefab.prefab;
+			var gameModePrefab = gameModePrefabs[i];
+			if (gameModePrefab.gameMode == gameMode) {
+				icon = gameModePrefab.prefab;
 				break;
 			}
 		}
