@@ -11,11 +11,11 @@ public class BounceAnimation : MonoBehaviour
         var up = start;
         up.y += height;
         // The rise gets 20% of duration and the fall the rest: duration 1 gives 0.2 and 0.8.
-        var up1 = duration * .2f;
-        var up2 = duration - up1;
+        var riseTime = duration * .2f;
+        var fallTime = duration - riseTime;
 
-        iTween.MoveTo(gameObject, iTween.Hash("isLocal", true, "position", up, "time", up1, "easetype", "easeOutQuad"));
-        // Delayed by up1, so the fall begins as the rise ends.
-        iTween.MoveTo(gameObject, iTween.Hash("isLocal", true, "position", start, "delay", up1, "time", up2, "easetype", "easeOutBounce"));
+        iTween.MoveTo(gameObject, iTween.Hash("isLocal", true, "position", up, "time", riseTime, "easetype", "easeOutQuad"));
+        // Delayed by riseTime, so the fall begins as the rise ends.
+        iTween.MoveTo(gameObject, iTween.Hash("isLocal", true, "position", start, "delay", riseTime, "time", fallTime, "easetype", "easeOutBounce"));
     }
 }
