@@ -46,15 +46,15 @@ public class ValidateOffersDialog : PresentableCanvas
 				}
 
 				OfferCustomData parsedPerk;
-				var getPerk = PfbHelper.ValidatePerk(eachItem);
-				if (!getPerk.success)
+				var perkValidation = PfbHelper.ValidatePerk(eachItem);
+				if (!perkValidation.success)
 				{
-					Log("  ERROR {0}", getPerk.failureMessage);
+					Log("  ERROR {0}", perkValidation.failureMessage);
 					// Skipping here also skips the bundle unload at the end, so this item's bundle
 					// stays cached.
 					continue;
 				}
-				parsedPerk = getPerk.successData;
+				parsedPerk = perkValidation.successData;
 
 				var prefabLoad = PfbHelper.LoadPerkPrefab(parsedPerk);
 				if (!prefabLoad.success)
@@ -116,13 +116,13 @@ public class ValidateOffersDialog : PresentableCanvas
 	}
 
 	/// <summary>
-	/// With no arguments, o is an empty array and string.Format still runs, so braces in msg must
+	/// With no arguments, args is an empty array and string.Format still runs, so braces in msg must
 	/// form valid format items.
 	/// </summary>
-	private void Log (string msg, params object[] o)
+	private void Log (string msg, params object[] args)
 	{
-		if (o != null)
-			testOutput.text += string.Format(msg, o) + '\n';
+		if (args != null)
+			testOutput.text += string.Format(msg, args) + '\n';
 		else
 			testOutput.text += msg + '\n';
 	}
