@@ -53,35 +53,35 @@ public class HorizontalFlowLayout : FlowLayout
   
   float CalculateRequiredWidth()
   {
-    var w = 0f;
-    var n = 0;
+    var totalWidth = 0f;
+    var activeChildCount = 0;
 
     foreach (RectTransform t in transform)
     {
       if (t.gameObject.activeInHierarchy)
       {
         // Scaled width, so scaled children take up the space they are drawn with.
-        w += t.rect.width * t.localScale.x;
-        n++;
+        totalWidth += t.rect.width * t.localScale.x;
+        activeChildCount++;
       }
     }
 
     // With no active children this is minus one spacing.
-    w += (n - 1) * spacing;
-    w += padding.left + padding.right;
+    totalWidth += (activeChildCount - 1) * spacing;
+    totalWidth += padding.left + padding.right;
 
-    return w;
+    return totalWidth;
   }
 
   public override Vector2 SizeThatFits()
   {
     var containerRect = (transform as RectTransform);
     
-    var s = containerRect.rect.size;
+    var size = containerRect.rect.size;
     
-    s.x = CalculateRequiredWidth();
+    size.x = CalculateRequiredWidth();
     
-    return s;
+    return size;
   }
   
   protected override void UpdateLayout()
