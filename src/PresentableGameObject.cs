@@ -10,15 +10,15 @@ public class PresentableGameObject : MonoBehaviour
 	{
 		// Looks in Prefabs first, then Prefabs/Dialogs; returns null when neither path holds a
 		// prefab or the prefab lacks a T component.
-		var t = LoadPrefab<T>("Prefabs/" + typeof(T).Name);
+		var component = LoadPrefab<T>("Prefabs/" + typeof(T).Name);
 
-		if (t == null)
+		if (component == null)
 		{
 			// Try a dialog.
-			t = LoadPrefab<T>("Prefabs/Dialogs/" + typeof(T).Name);
+			component = LoadPrefab<T>("Prefabs/Dialogs/" + typeof(T).Name);
 		}
 
-		return t;
+		return component;
 	}
 
 	// Static convenience method to quickly show a prefab given a prefabPath and class name.
