@@ -28,8 +28,7 @@ public class DebugConsoleGeneratedChallengePanel : MonoBehaviour
             // Each call draws a new random challenge and replaces the one shown before.
             generatedChallenge = ChallengeManager.CreateRandomChallenge(challengeTemplate);
             // StringEnumConverter writes enums as names instead of numbers.
-            string serializedGeneratedChallenge = JsonConvert.SerializeObject(generatedChallenge, Formatting.Indented, new StringEnumConverter());
-            jsonLabel.text = serializedGeneratedChallenge;
+            jsonLabel.text = JsonConvert.SerializeObject(generatedChallenge, Formatting.Indented, new StringEnumConverter());
         }
     }
 
