@@ -137,9 +137,9 @@ public class InteractableContainer : MonoBehaviour, IPointerDownHandler, IPointe
     /// </summary>
     private Vector2 PointerPosition(PointerEventData eventData)
     {
-        Vector3 srcPoint;
+        Vector3 worldPoint;
         RectTransform rectTransform = transform as RectTransform;
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out srcPoint);
-        return transform.InverseTransformPoint(srcPoint);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out worldPoint);
+        return transform.InverseTransformPoint(worldPoint);
     }
 }
