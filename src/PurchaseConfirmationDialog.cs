@@ -23,7 +23,7 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 
 	public static void Show(CatalogItem item, Action<bool> handler) {
 		var dialogResource = Resources.Load<GameObject>("Prefabs/PurchaseConfirmationDialog");
-		var dialogGO = Instantiate(dialogResource) as GameObject;
+		var dialogGO = Instantiate(dialogResource);
 		var dialog = dialogGO.GetComponent<PurchaseConfirmationDialog>();
 		dialog.completionHandler = handler;
 		dialog.item = item;
@@ -36,9 +36,9 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 		RectTransform icon = null;
 		LeagueType league = PurchaseManager.GetLeagueType(item);
 		for (int i = 0; i < leaguePrefabs.Length; i++) {
-			var lp = leaguePrefabs[i];
-			if (lp.league == league) {
-				icon = lp.prefab;
+			var leaguePrefab = leaguePrefabs[i];
+			if (leaguePrefab.league == league) {
+				icon = leaguePrefab.prefab;
 				break;
 			}
 		}
@@ -53,9 +53,9 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 		GameMode gameMode = PurchaseManager.GetGameMode(item);
 		RectTransform icon = null;
 		for (int i = 0; i < gameModePrefabs.Length; i++) {
-			var prefab = gameModePrefabs[i];
-			if (prefab.gameMode == gameMode) {
-				icon = prefab.prefab;
+			var gameModePrefab = gameModePrefabs[i];
+			if (gameModePrefab.gameMode == gameMode) {
+				icon = gameModePrefab.prefab;
 				break;
 			}
 		}
@@ -81,7 +81,7 @@ public class PurchaseConfirmationDialog : PresentableCanvas {
 
 		// The new icon takes over the placeholder's parent, position, scale and rotation, then
 		// replaces it.
-		var newIcon = Instantiate(iconPrefab) as RectTransform;
+		var newIcon = Instantiate(iconPrefab);
 		newIcon.SetParent(iconPlaceholder.parent, false);
 		newIcon.localPosition = iconPlaceholder.localPosition;
 		newIcon.localScale = iconPlaceholder.localScale;
