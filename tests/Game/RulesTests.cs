@@ -129,7 +129,7 @@ namespace Tests.Game
 		{
 			Fresh.Run(() =>
 			{
-				Tests.Support.TestGame.Boot();
+				TestGame.Boot();
 				int truth;
 				// Three points missed: the computer mugs them.
 				MugginsGameBoard board = MugginsCount("2H,3C,4D,9S", "KC", -3, out truth);
