@@ -87,9 +87,9 @@ namespace Facebook.Unity
 			StandInLog.LoggedEvents.Add(new StandInLog.AppEvent(logEvent, valueToSum, null, parameters));
 		}
 
-		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
+		public static void LogPurchase(float purchaseAmount, string currency = null, Dictionary<string, object> parameters = null)
 		{
-			StandInLog.LoggedEvents.Add(new StandInLog.AppEvent("fb_mobile_purchase", logPurchase, currency, parameters));
+			StandInLog.LoggedEvents.Add(new StandInLog.AppEvent("fb_mobile_purchase", purchaseAmount, currency, parameters));
 		}
 
 		public static class Mobile

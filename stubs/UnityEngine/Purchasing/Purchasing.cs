@@ -46,7 +46,7 @@ namespace UnityEngine.Purchasing
 	{
 		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
-		void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
 	}
 
