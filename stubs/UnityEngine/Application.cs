@@ -66,11 +66,6 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static string persistentDataPath
-		{
-			get { return EngineHost.DataPath; }
-		}
-
 		public static string temporaryCachePath
 		{
 			get

@@ -73,11 +73,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-
-		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
 	}
 
 	// A yield instruction that waits while keepWaiting holds (run as a nested coroutine).

@@ -83,16 +83,6 @@ namespace UnityEngine
 			return Get(key, defaultValue);
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, value);
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Get(key, defaultValue);
-		}
-
 		// A null string is kept as an empty one.
 		public static void SetString(string key, string value)
 		{

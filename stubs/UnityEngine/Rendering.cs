@@ -89,12 +89,6 @@ namespace UnityEngine
 		{
 			m_Offsets[name] = value;
 		}
-
-		public Vector2 GetTextureOffset(string name)
-		{
-			Vector2 v;
-			return m_Offsets.TryGetValue(name, out v) ? v : Vector2.zero;
-		}
 	}
 
 	public class Renderer : Component
@@ -141,31 +135,9 @@ namespace UnityEngine
 			m_Parameters[name] = true;
 		}
 
-		public void ResetTrigger(string name)
-		{
-			m_Parameters[name] = false;
-		}
-
 		public void SetBool(string name, bool value)
 		{
 			m_Parameters[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			object v;
-			return m_Parameters.TryGetValue(name, out v) && v is bool && (bool)v;
-		}
-
-		public void SetInteger(string name, int value)
-		{
-			m_Parameters[name] = value;
-		}
-
-		public int GetInteger(string name)
-		{
-			object v;
-			return m_Parameters.TryGetValue(name, out v) && v is int ? (int)v : 0;
 		}
 	}
 
@@ -185,10 +157,6 @@ namespace UnityEngine
 		}
 
 		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-		{
-		}
-
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 		}
 	}

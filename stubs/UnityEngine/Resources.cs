@@ -22,11 +22,6 @@ namespace UnityEngine
 		{
 			get { return new System.Text.UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); }
 		}
-
-		public byte[] bytes
-		{
-			get { return m_Bytes; }
-		}
 	}
 
 	public static class Resources

@@ -222,18 +222,6 @@ namespace UnityEngine
 			set { m_Pivot = value; }
 		}
 
-		public Vector2 anchorMin
-		{
-			get { return m_AnchorMin; }
-			set { m_AnchorMin = value; }
-		}
-
-		public Vector2 anchorMax
-		{
-			get { return m_AnchorMax; }
-			set { m_AnchorMax = value; }
-		}
-
 		Vector2 ParentSize()
 		{
 			RectTransform p = m_Parent as RectTransform;

@@ -30,11 +30,6 @@ namespace UnityEngine.Networking
 	{
 		internal byte[] m_Data;
 
-		public byte[] data
-		{
-			get { return m_Data; }
-		}
-
 		public string text
 		{
 			get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); }

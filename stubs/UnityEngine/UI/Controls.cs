@@ -187,14 +187,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
-		[SerializeField] RectTransform m_Content;
 		[SerializeField] Vector2 m_NormalizedPosition;
-
-		public RectTransform content
-		{
-			get { return m_Content; }
-			set { m_Content = value; }
-		}
 
 		public Vector2 normalizedPosition
 		{
@@ -206,12 +199,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_NormalizedPosition.x; }
 			set { m_NormalizedPosition.x = value; }
-		}
-
-		public float verticalNormalizedPosition
-		{
-			get { return m_NormalizedPosition.y; }
-			set { m_NormalizedPosition.y = value; }
 		}
 	}
 

@@ -79,8 +79,6 @@ namespace UnityEngine.UI
 			set { m_Material = value; }
 		}
 
-		public bool raycastTarget { get; set; } = true;
-
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
@@ -237,12 +235,6 @@ namespace UnityEngine.UI
 			set { m_BestFit = value; SetVerticesDirty(); }
 		}
 
-		public int resizeTextMinSize
-		{
-			get { return m_MinSize; }
-			set { m_MinSize = value; SetVerticesDirty(); }
-		}
-
 		public int resizeTextMaxSize
 		{
 			get { return m_MaxSize; }
@@ -341,25 +333,10 @@ namespace UnityEngine.UI
 		readonly List<UIVertex> m_Vertices = new List<UIVertex>();
 		readonly List<int> m_Indices = new List<int>();
 
-		public int currentVertCount
-		{
-			get { return m_Vertices.Count; }
-		}
-
-		public int currentIndexCount
-		{
-			get { return m_Indices.Count; }
-		}
-
 		public void Clear()
 		{
 			m_Vertices.Clear();
 			m_Indices.Clear();
-		}
-
-		public void AddVert(UIVertex v)
-		{
-			m_Vertices.Add(v);
 		}
 
 		public void AddTriangle(int idx0, int idx1, int idx2)
@@ -444,12 +421,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_EffectDistance; }
 			set { m_EffectDistance = value; if (graphic != null) graphic.SetVerticesDirty(); }
-		}
-
-		public bool useGraphicAlpha
-		{
-			get { return m_UseGraphicAlpha; }
-			set { m_UseGraphicAlpha = value; if (graphic != null) graphic.SetVerticesDirty(); }
 		}
 
 		// Appends a copy of each vertex in [start, end) and turns the one in place into its shadow
