@@ -48,7 +48,7 @@ public class CurrencyManager : MonoBehaviour {
 		if(item != null) {
 			// Price times quantity must not exceed the balance, e.g. 50 × 3 = 150. A null item is
 			// never affordable.
-			return PlayFabManager.CoinBalance >= (item.VirtualCurrencyPrices["CN"]*quantity);
+			return PlayFabManager.CoinBalance >= ((long)item.VirtualCurrencyPrices["CN"]*quantity);
 		} else {
 			return false;
 		}
