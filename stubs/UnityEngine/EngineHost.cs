@@ -476,7 +476,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (!Object.IsAlive(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -501,17 +501,12 @@ namespace UnityEngine
 
 			Transform t = copy.transform;
 			Transform st = source.transform;
-			if (!ReferenceEquals(parent, null))
-			{
-				t.m_Parent = parent;
-				parent.m_Children.Add(t);
-			}
 			if (position.HasValue)
 			{
 				t.position = position.Value;
 				t.rotation = rotation.Value;
 			}
-			else if (ReferenceEquals(parent, null) || worldPositionStays)
+			else
 			{
 				t.position = st.position;
 				t.rotation = st.rotation;

@@ -83,12 +83,12 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)EngineHost.Clone(original, null, false, null, null);
+			return (T)EngineHost.Clone(original, null, null);
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)EngineHost.Clone(original, null, true, position, rotation);
+			return (T)EngineHost.Clone(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj)

@@ -83,11 +83,9 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-
+		// Nothing is drawn, so the offset is not kept.
 		public void SetTextureOffset(string name, Vector2 value)
 		{
-			m_Offsets[name] = value;
 		}
 	}
 
